@@ -1,0 +1,81 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GHAccountVerifyPanelScript : PanelScript
+{
+    public Text emailText;
+
+    public Button retryButton;
+    public Text retryButtonText;
+    public Button newEmailButton;
+    public Text newEmailButtonText;
+
+    public Image loadingIcon;
+    public Text failText;
+
+    protected override void Awake()
+    {
+        base.Awake();
+
+        retryButton.onClick.AddListener(() => Validate());
+        newEmailButton.onClick.AddListener(() =>
+        {
+            // Status and email are reset before ShowAccountPanel is called, so it runs with no
+            // address on record.
+            GHAccountModel.instance.SetAccountStatus(AccountStatus.None);
+            GHAccountModel.instance.email = string.Empty;
+
+            GHAccountModel.instance.ShowAccountPanel();
+            DestroyPanel();
+        });
+
+        // The check starts as soon as the panel wakes, before Start fills in the localized texts.
+        Validate();
+    }
+
+	private void Start()
+	{
+        UpdateLanguage(LocalizationModel.currentLanguage);
+	}
+
+    public override void UpdateLanguage(Language language)
+    {
+        base.UpdateLanguage(language);
+
+        title.text = LocalizationModel.GetLocalizedString("VERIFY_EMAIL");
+        description.text = LocalizationModel.GetLocalizedString("VERIFYING") + ":";
+        emailText.text = GHAccountModel.instance.email;
+        failText.text = LocalizationModel.GetLocalizedString("VERIFY_EMAIL_FAILED");
+        retryButtonText.text = LocalizationModel.GetLocalizedString("RETRY_VALIDATION");
+        newEmailButtonText.text = LocalizationModel.GetLocalizedString("NEW_EMAIL");
+    }
+
+    void Validate()
+    {
+        // Hides the retry button and failure message while the check is pending, so the player
+        // cannot start a second check.
+        EnableRetry(false);
+
+        GHAccountModel.instance.CheckValidationStatus(() =>
+        {
+            EnableRetry(true);
+
+            DestroyPanel();
+            GHAccountModel.instance.ShowAccountPanel();
+        },
+        () =>
+        {
+            EnableRetry(true);
+        });
+    }
+
+    void EnableRetry(bool isEnabled)
+    {
+        retryButton.gameObject.SetActive(isEnabled);
+        failText.gameObject.SetActive(isEnabled);
+
+        // The loading icon is always the opposite of the retry button and failure text, so exactly
+        // one of the two states is visible.
+        loadingIcon.gameObject.SetActive(!isEnabled);
+    }
+}

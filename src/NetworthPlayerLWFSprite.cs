@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// LWF sprite driven by NetworkPlayerAnim clips.
+/// </summary>
+public class NetworthPlayerLWFSprite : LWFSprite<NetworkPlayerAnim> {
+}
