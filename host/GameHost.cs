@@ -1,0 +1,143 @@
+// The host: does the Unity player's part. Registers the scene and prefab builders, loads LoadingScene,
+// runs frames, and turns typed commands into touches, clicks, text input and a text print of the screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class GameHost
+    {
+        public const float FrameTime = 1f / 30f;
+
+        public GameHost() {
+            Engine.Reset();
+            Scenes.Register();
+        }
+
+        public void Start() {
+            Engine.LoadScene("LoadingScene");
+            Engine.RunFrame(FrameTime);
+        }
+
+        /// <summary>Runs one command line; returns false on quit.</summary>
+        public bool Run(string line, TextWriter output) {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            switch (words[0]) {
+                case "tap":
+                    Vector2 point = words.Length >= 3
+                        ? new Vector2(Number(words[1]), Number(words[2]))
+                        : new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    Tap(point);
+                    break;
+                case "click":
+                    Click(words[1], output);
+                    break;
+                case "type":
+                    Type(words[1], words.Length > 2 ? words[2] : "", output);
+                    break;
+                case "wait":
+                    Wait(Number(words[1]));
+                    break;
+                case "screen":
+                    output.Write(ScreenText());
+                    break;
+                case "quit":
+                    Engine.Pause(true);
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + words[0]);
+                    break;
+            }
+            return true;
+        }
+
+        private static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
+
+        public void Tap(Vector2 point) {
+            Engine.SetTouch(0, point, TouchPhase.Began);
+            Engine.RunFrame(FrameTime);
+            Engine.SetTouch(0, point, TouchPhase.Ended);
+            Engine.RunFrame(FrameTime);
+        }
+
+        public void Wait(float seconds) {
+            for (float t = 0f; t < seconds - 1e-4f; t += FrameTime) Engine.RunFrame(FrameTime);
+        }
+
+        public bool Click(string name, TextWriter output = null) {
+            GameObject go = FindActive(name);
+            Button button = go == null ? null : go.GetComponent<Button>();
+            Toggle toggle = go == null ? null : go.GetComponent<Toggle>();
+            bool done = false;
+            if (button != null && button.isActiveAndEnabled && button.interactable) { button.onClick.Invoke(); done = true; }
+            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable) { toggle.isOn = !toggle.isOn; done = true; }
+            if (!done && output != null) output.WriteLine("no active button named " + name);
+            Engine.RunFrame(FrameTime);
+            return done;
+        }
+
+        public bool Type(string name, string text, TextWriter output = null) {
+            GameObject go = FindActive(name);
+            InputField field = go == null ? null : go.GetComponent<InputField>();
+            bool done = field != null && field.isActiveAndEnabled;
+            if (done) {
+                field.text = text;
+                field.onEndEdit.Invoke(field.text);
+            } else if (output != null) output.WriteLine("no active input field named " + name);
+            Engine.RunFrame(FrameTime);
+            return done;
+        }
+
+        /// <summary>Finds an active object by name, or by a path A/B whose last parts name it and its parents.</summary>
+        public static GameObject FindActive(string name) {
+            string[] parts = name.Split('/');
+            return Engine.LiveObjects().LastOrDefault(go => go.activeInHierarchy && PathEndsWith(go, parts));
+        }
+
+        private static bool PathEndsWith(GameObject go, string[] parts) {
+            Transform t = go.transform;
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent) {
+                if (t == null || t.gameObject.name != parts[i]) return false;
+            }
+            return true;
+        }
+
+        public static string PathOf(GameObject go) {
+            List<string> names = new List<string>();
+            for (Transform t = go.transform; t != null; t = t.parent) names.Insert(0, t.gameObject.name);
+            return string.Join("/", names);
+        }
+
+        /// <summary>Each active text as `path: text`, then the active buttons' names.</summary>
+        public static string ScreenText() {
+            StringBuilder sb = new StringBuilder();
+            List<string> buttons = new List<string>();
+            foreach (GameObject go in Engine.LiveObjects()) {
+                if (!go.activeInHierarchy) continue;
+                foreach (string text in Texts(go)) sb.Append(PathOf(go)).Append(": ").AppendLine(text.Replace("\n", "\\n"));
+                Button button = go.GetComponent<Button>();
+                if (button != null && button.isActiveAndEnabled) buttons.Add(go.name);
+            }
+            sb.Append("buttons: ").AppendLine(string.Join(", ", buttons));
+            return sb.ToString();
+        }
+
+        private static IEnumerable<string> Texts(GameObject go) {
+            Text text = go.GetComponent<Text>();
+            if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) yield return text.text;
+            TextMesh mesh = go.GetComponent<TextMesh>();
+            if (mesh != null && !string.IsNullOrEmpty(mesh.text)) yield return mesh.text;
+            tk2dTextMesh tk = go.GetComponent<tk2dTextMesh>();
+            if (tk != null && tk.isActiveAndEnabled && !string.IsNullOrEmpty(tk.text)) yield return tk.text;
+            InputField field = go.GetComponent<InputField>();
+            if (field != null && field.isActiveAndEnabled) yield return field.text ?? "";
+        }
+    }
+}

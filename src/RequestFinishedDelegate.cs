@@ -1,0 +1,4 @@
+/// <summary>
+/// Called once when a server request has finished, with its parsed response.
+/// </summary>
+public delegate void RequestFinishedDelegate(ServerResponse response);

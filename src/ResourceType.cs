@@ -1,0 +1,6 @@
+/// <summary>
+/// Currencies named in analytics events.
+/// </summary>
+public enum ResourceType {
+	Diamond,
+}

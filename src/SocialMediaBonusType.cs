@@ -1,0 +1,7 @@
+/// <summary>
+/// Social media bonuses; the number is the slot in GameModel.socialMediaBonuses.
+/// </summary>
+public enum SocialMediaBonusType {
+	Facebook = 0,
+	Twitter = 1,
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Swrve SDK's SwrveSDK (global namespace, as the game names it): no Swrve service is here, so each
+// call is only recorded, as one line in Calls, and nothing is sent.
+using System.Collections.Generic;
+using System.Linq;
+
+public class SwrveSDK
+{
+    /// <summary>Each call asked for, in order (a new SwrveSDK after UnityEngine.Engine.Reset()).</summary>
+    public readonly List<string> Calls = new List<string>();
+
+    public void NamedEvent(string name, Dictionary<string, string> payload = null)
+    {
+        Calls.Add("NamedEvent " + name + Text(payload));
+    }
+
+    public void UserUpdate(Dictionary<string, string> attributes)
+    {
+        Calls.Add("UserUpdate" + Text(attributes));
+    }
+
+    public void Purchase(string item, string currency, int cost, int quantity)
+    {
+        Calls.Add("Purchase " + item + " " + currency + " " + cost + " " + quantity);
+    }
+
+    public void Iap(int quantity, string productId, double productPrice, string currency, IapRewards rewards)
+    {
+        Calls.Add("Iap " + quantity + " " + productId + " " + productPrice + " " + currency + " " + rewards);
+    }
+
+    static string Text(Dictionary<string, string> values)
+    {
+        if (values == null)
+        {
+            return string.Empty;
+        }
+        return " {" + string.Join(", ", values.Select(kv => kv.Key + "=" + kv.Value)) + "}";
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the Zendesk SDK's ZDKConfig (namespace ZendeskSDK): no support service is here, so the set-up calls are
+// only recorded in ZDKRequests.Calls.
+namespace ZendeskSDK
+{
+    public class ZDKConfig
+    {
+        static ZDKConfig instance;
+
+        static ZDKConfig()
+        {
+            UnityEngine.Engine.Resetting += () => instance = null;
+        }
+
+        ZDKConfig() { }
+
+        public static ZDKConfig Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new ZDKConfig();
+                }
+                return instance;
+            }
+        }
+
+        public void InitializeWithAppId(string appId, string zendeskUrl, string clientId)
+        {
+            ZDKRequests.Calls.Add("InitializeWithAppId " + appId + " " + zendeskUrl + " " + clientId);
+        }
+
+        public void AuthenticateAnonymousIdentity(string name, string email, string externalId)
+        {
+            ZDKRequests.Calls.Add("AuthenticateAnonymousIdentity " + name + " " + email + " " + externalId);
+        }
+    }
+}
