@@ -45,7 +45,7 @@ public class AnalyticsModel : Singleton<AnalyticsModel>,ISavableGlobal
 
 		// Non-honest players get no attribute update at all, so their last reported values stay as
 		// they were.
-		if (Singleton<AccountModel>.instance.cheaterState != AccountModel.CheaterState.HONEST) {
+		if (Singleton<AccountModel>.instance.cheaterState != CheaterState.Clean) {
 			// Log HONEST cheat state only, so we don't have to track users every single cheat type.
 			return;
 		}
@@ -125,7 +125,7 @@ public class AnalyticsModel : Singleton<AnalyticsModel>,ISavableGlobal
 	/// </summary>
 	public void LogPurchaseItem(string itemName, ResourceType currency, int cost, int quantity=1) {
 		// log purchase item only for HONEST cheat state, so we don't have to track users every single cheat type.
-		if (Singleton<AccountModel>.instance.cheaterState != AccountModel.CheaterState.HONEST) {
+		if (Singleton<AccountModel>.instance.cheaterState != CheaterState.Clean) {
 			return;
 		}
 
@@ -155,7 +155,7 @@ public class AnalyticsModel : Singleton<AnalyticsModel>,ISavableGlobal
 	public void LogEvent(string iEvent, Dictionary<string, string> iPayLoad=null)
 	{
 		// log event only for HONEST cheat state, so we don't have to track users every single cheat type.
-		if (Singleton<AccountModel>.instance.cheaterState != AccountModel.CheaterState.HONEST) {
+		if (Singleton<AccountModel>.instance.cheaterState != CheaterState.Clean) {
 			return;
 		}
 		

@@ -61,7 +61,7 @@ public class CarScript : MonoBehaviour {
 
             engineSound.pitch = Random.Range(0.8f, 1.2f);
 
-            AudioController.instance.FadeInSound(engineSound, 0.07f);
+            AudioController.instance.FadeInSound(engineSound, 0.07f, 0.5f);
 
             // Lets the engine fade in before the car appears.
             yield return new WaitForSeconds(0.5f);
@@ -111,7 +111,7 @@ public class CarScript : MonoBehaviour {
                 engineSound.volume = 0.0f;
                 engineSound.loop = true;
             }
-            AudioController.instance.FadeOutSound(engineSound, 0.5f);
+            AudioController.instance.FadeOutSound(engineSound, 0.5f, 0f);
 
             // Waits for the fade out before hiding the car.
             yield return new WaitForSeconds(2f);

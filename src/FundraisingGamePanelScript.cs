@@ -238,7 +238,7 @@ public class FundraisingGamePanelScript : MonoBehaviour
 	{
         if(canTakeInput)
         {
-            if (touchType == TouchType.TouchBegan)
+            if (touchType == TouchType.Began)
             {
 			    if(isPlayingGame == true && isGameEnding == false)
                 {

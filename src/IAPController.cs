@@ -233,7 +233,7 @@ public class IAPController : Singleton<IAPController>, IStoreListener
     // NEW: Step 7. Send receipt to the server for validation.
     private void VerifyIAPReceipt(PurchaseEventArgs args)
     {
-        Dictionary<string, object> _wrapper = (MiniJson.JsonDecode(args.purchasedProduct.receipt) as Dictionary<string, object>);
+        Dictionary<string, object> _wrapper = (MiniJSON.Json.Deserialize(args.purchasedProduct.receipt) as Dictionary<string, object>);
         // If the receipt is not a JSON object, nothing is sent and the purchase stays pending.
         if (_wrapper != null)
         {
@@ -256,7 +256,7 @@ public class IAPController : Singleton<IAPController>, IStoreListener
             {
                 // Payload is itself a JSON string, so it is decoded a second time to reach json
                 // and signature.
-                Dictionary<string, object> _payloadDict = (MiniJson.JsonDecode(_wrapper["Payload"].ToString()) as Dictionary<string, object>);
+                Dictionary<string, object> _payloadDict = (MiniJSON.Json.Deserialize(_wrapper["Payload"].ToString()) as Dictionary<string, object>);
 
                 if(_payloadDict != null && _payloadDict.ContainsKey("json"))
                 {

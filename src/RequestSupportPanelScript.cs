@@ -62,7 +62,7 @@ public class RequestSupportPanelScript : PanelScript
         // true.
         if(sendSaveFile && ServerVarsModel.zendeskSaveUploading)
         {
-            SaveModel.instance.UploadSaveToServer("Zendesk");
+            SaveModel.instance.UploadSaveToServer("Zendesk", string.Empty);
         }
 
         // The tags are comma-separated: the game name, the lowercased device type, then the row's

@@ -876,7 +876,7 @@ public class TeltaRel : MonoBehaviour
 	
 	public static string GetDateString(DateTime date)
 	{
-		if(LocalizationModel.currentLanguage==LocalizationModel.Language.English)
+		if(LocalizationModel.currentLanguage==Language.English)
 		{
 			return date.ToString("MMMM dd, yyyy");
 		}

@@ -62,7 +62,7 @@ public class UnlockableInfo {
         if(unlockableType == UnlockableType.UnlockSkill || unlockableType == UnlockableType.UpgradeSkill) {
             name = string.Format(LocalizationModel.GetLocalizedString("UNLOCKABLE_NAME_" + unlockableType.ToString()), Singleton<SkillModel>.instance.GetSkillName((SkillID)itemID));
         } else if(unlockableType == UnlockableType.ThisBuildingCost || unlockableType == UnlockableType.ThisBuildingEarning || unlockableType == UnlockableType.AllProfit) {
-            if (LocalizationModel.currentLanguage == Language.ENGLISH) {
+            if (LocalizationModel.currentLanguage == Language.English) {
                 name = LocalizationModel.GetLocalizedString(nameKey); ;
             }
             else {

@@ -47,7 +47,7 @@ public class ZendeskController : Singleton<ZendeskController>
         // e.g. "App Version: 1.2.3 Support Code: ABC-123";
         string additionalRequestInfo = "";
         // Android gets two leading blank lines before the info; other devices do not.
-        if(GameModel.deviceType == DEVICE_TYPE.ANDROID)
+        if(GameModel.deviceType == DeviceType.Android)
             additionalRequestInfo += "\n\n";
 
         additionalRequestInfo += "App version: " + GameModel.appVersion;
