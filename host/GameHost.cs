@@ -16,6 +16,8 @@ namespace Host
         public const float FrameTime = 1f / 30f;
 
         public GameHost() {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Engine.Reset();
             Scenes.Register();
         }

@@ -46,6 +46,8 @@ namespace Host
             GameObject hud = UI(root, "HUD");
             ((RectTransform)hud.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             hud.AddComponent<HUD>();
+            GameObject menuBar = UI(hud, "MenuBar");
+            Label(UI(menuBar, "PerksButton"), "Label", "PERKS");
             BuildLanguagePanel(hud);
         }
 
