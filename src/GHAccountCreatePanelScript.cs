@@ -24,7 +24,7 @@ public class GHAccountCreatePanelScript : PanelScript {
 
 		// Email button
 		createAccountEmailButton.onClick.AddListener(() => {
-			GHAccountModel.instance.CreateAccountWithEmail(() => {
+			AccountModel.instance.CreateAccountWithEmail(() => {
 				// Passes null as the fail handler, so on failure the panel stays open for another
 				// try.
 				DestroyPanel();
@@ -33,14 +33,14 @@ public class GHAccountCreatePanelScript : PanelScript {
 
 		// Facebook button
 		createAccountFBButton.onClick.AddListener(() => {
-			GHAccountModel.instance.CreateAccountWithFB(() => {
+			AccountModel.instance.CreateAccountWithFB(() => {
 				DestroyPanel();
 			}, null);
 		});
 
 		// Import button
 		importProgressButton.onClick.AddListener(() => {
-			GHAccountModel.instance.CreateImportProgressPanel(() => {
+			AccountModel.instance.CreateImportProgressPanel(() => {
 				DestroyPanel();
 			}, null);
 		});

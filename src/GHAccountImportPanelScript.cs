@@ -23,7 +23,7 @@ public class GHAccountImportPanelScript : PanelScript {
 			// Closing the warning with its close button does nothing, because the close delegate
 			// is null.
 			Singleton<PanelModel>.instance.CreateAlertPanel((panelScript) => {
-				GHAccountModel.instance.ImportProgressUsingEmail(() => {
+				AccountModel.instance.ImportProgressUsingEmail(() => {
 					// The panel is destroyed before the caller's success handler runs, so that
 					// handler must not touch this panel.
 					DestroyPanel();
@@ -36,7 +36,7 @@ public class GHAccountImportPanelScript : PanelScript {
 
 		facebookButton.onClick.AddListener(() => {
 			Singleton<PanelModel>.instance.CreateAlertPanel((panelScript) => {
-				GHAccountModel.instance.ImportProgressUsingFacebook(() => {
+				AccountModel.instance.ImportProgressUsingFacebook(() => {
 					DestroyPanel();
 					if (successHandler != null) {
 						successHandler();

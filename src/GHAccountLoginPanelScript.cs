@@ -39,8 +39,8 @@ public class GHAccountLoginPanelScript : PanelScript {
 		this.titleKey = titleKey;
 
 		// An e-mail already known to the model is locked in, so only the password can be typed.
-		if (!string.IsNullOrEmpty(GHAccountModel.instance.email)) {
-			emailInputField.text = GHAccountModel.instance.email;
+		if (!string.IsNullOrEmpty(AccountModel.instance.email)) {
+			emailInputField.text = AccountModel.instance.email;
 			emailInputField.interactable = false;
 			emailPencil.SetActive(false);
 		}

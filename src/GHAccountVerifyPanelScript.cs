@@ -22,10 +22,10 @@ public class GHAccountVerifyPanelScript : PanelScript
         {
             // Status and email are reset before ShowAccountPanel is called, so it runs with no
             // address on record.
-            GHAccountModel.instance.SetAccountStatus(AccountStatus.None);
-            GHAccountModel.instance.email = string.Empty;
+            AccountModel.instance.SetAccountStatus(AccountStatus.None);
+            AccountModel.instance.email = string.Empty;
 
-            GHAccountModel.instance.ShowAccountPanel();
+            AccountModel.instance.ShowAccountPanel();
             DestroyPanel();
         });
 
@@ -44,7 +44,7 @@ public class GHAccountVerifyPanelScript : PanelScript
 
         title.text = LocalizationModel.GetLocalizedString("VERIFY_EMAIL");
         description.text = LocalizationModel.GetLocalizedString("VERIFYING") + ":";
-        emailText.text = GHAccountModel.instance.email;
+        emailText.text = AccountModel.instance.email;
         failText.text = LocalizationModel.GetLocalizedString("VERIFY_EMAIL_FAILED");
         retryButtonText.text = LocalizationModel.GetLocalizedString("RETRY_VALIDATION");
         newEmailButtonText.text = LocalizationModel.GetLocalizedString("NEW_EMAIL");
@@ -56,12 +56,12 @@ public class GHAccountVerifyPanelScript : PanelScript
         // cannot start a second check.
         EnableRetry(false);
 
-        GHAccountModel.instance.CheckValidationStatus(() =>
+        AccountModel.instance.CheckValidationStatus(() =>
         {
             EnableRetry(true);
 
             DestroyPanel();
-            GHAccountModel.instance.ShowAccountPanel();
+            AccountModel.instance.ShowAccountPanel();
         },
         () =>
         {

@@ -215,6 +215,46 @@ public static class ServerAPI
 	
 	#region Support and purchases
 	
+	public static void RegisterPlayer(string adID, RequestFinishedDelegate callback)
+	{
+		ServerRequest request = new ServerRequest("/player/register");
+		request.AddData("ad_id", adID);
+		request.Send(callback);
+	}
+
+	public static void SyncPlayer(string name, double netWorth, double maxNetWorth, int currentWorld, int diamondsReceived, int diamondsSpent, RequestFinishedDelegate callback, object sender = null)
+	{
+		ServerRequest request = new ServerRequest("/player/sync");
+		request.AddData("name", name);
+		request.AddData("net_worth", netWorth);
+		request.AddData("max_net_worth", maxNetWorth);
+		request.AddData("current_world", currentWorld);
+		request.AddData("diamonds_received", diamondsReceived);
+		request.AddData("diamonds_spent", diamondsSpent);
+		request.Send(callback, sender);
+	}
+
+	public static void AccountCreateEmail(string email, string password, RequestFinishedDelegate callback)
+	{
+		ServerRequest request = new ServerRequest("/account/create");
+		request.AddData("email", email);
+		request.AddData("password", password);
+		request.Send(callback);
+	}
+
+	public static void AccountVerificationStatus(RequestFinishedDelegate callback)
+	{
+		new ServerRequest("/account/status", HTTPMethods.Get).Send(callback);
+	}
+
+	public static void AccountLogin(string email, string password, RequestFinishedDelegate callback)
+	{
+		ServerRequest request = new ServerRequest("/account/login");
+		request.AddData("email", email);
+		request.AddData("password", password);
+		request.Send(callback);
+	}
+
 	public static void UploadSave(string description, string globalSave, string world1Save, string world2Save, string world3Save, RequestFinishedDelegate callback, object sender = null)
 	{
 		ServerRequest request = new ServerRequest("/support/save");

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Physics queries, colliders and cameras: colliders' bounds come from
 // the transform's position and scale and the collider's size; rays and sphere casts test those boxes;
-// a camera maps screen points to world points one to one.
+// an orthographic camera maps screen points to world points.
 using System;
 using System.Collections.Generic;
 
@@ -93,9 +93,20 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
+        /// <summary>Half the height of the view in world units, as an orthographic camera's.</summary>
+        public float orthographicSize = 5f;
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
+        private float WorldPerPixel { get { return 2f * orthographicSize / Screen.height; } }
+
+        public Vector3 WorldToScreenPoint(Vector3 position) {
+            Vector3 c = transform.position;
+            return new Vector3((position.x - c.x) / WorldPerPixel + Screen.width / 2f, (position.y - c.y) / WorldPerPixel + Screen.height / 2f, position.z - c.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) {
+            Vector3 c = transform.position;
+            return new Vector3((position.x - Screen.width / 2f) * WorldPerPixel + c.x, (position.y - Screen.height / 2f) * WorldPerPixel + c.y, position.z + c.z);
+        }
     }
 
     public static class RectTransformUtility

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// The HUD's menu bar: a button per tab opens its panel, and a second press closes it.
+/// </summary>
+public class MenuBar : MonoBehaviour
+{
+	public MenuBarButton perksButton;
+	public MenuBarButton techsButton;
+	public GameObject perksPanel;
+	public GameObject techsPanel;
+
+	Tab activeTab = Tab.Closed;
+
+	void Start()
+	{
+		SwitchTab(Tab.Closed, false);
+	}
+
+	public Tab GetActiveTab()
+	{
+		return activeTab;
+	}
+
+	public void SwitchTab(Tab tab, bool useAnimation)
+	{
+		activeTab = tab;
+		perksPanel.SetActive(tab == Tab.Perks);
+		techsPanel.SetActive(tab == Tab.Techs);
+		perksButton.SetHighlight(tab == Tab.Perks, useAnimation);
+		techsButton.SetHighlight(tab == Tab.Techs, useAnimation);
+	}
+
+	public void PerksButtonPressed()
+	{
+		SwitchTab(activeTab == Tab.Perks ? Tab.Closed : Tab.Perks, true);
+	}
+
+	public void TechsButtonPressed()
+	{
+		SwitchTab(activeTab == Tab.Techs ? Tab.Closed : Tab.Techs, true);
+	}
+}

@@ -1,0 +1,227 @@
+// Stand-in for the game's server (not rebuilt): the players it stores and their endpoints (name, prestige, world
+// expansion, support save upload), answered from what the requests sent and what the server stored.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+
+namespace GameServer
+{
+    /// <summary>A player, keyed by the auth token; Code is the player code the game shows as its support code.</summary>
+    internal sealed class Player
+    {
+        public const string UnknownCountry = "UX";
+
+        public readonly string Token;
+        public readonly string Code;
+        public string Name = string.Empty;
+        public string CountryCode = UnknownCountry;
+
+        // What the game last told the server about its progress (the player sync, which comes with the account
+        // endpoints); until then the server knows a net worth of 0 and World1.
+        public double NetWorth;
+        public double MaxNetWorth;
+        public int CurrentWorld;
+
+        public int WorldCount = 1;
+        public readonly int[] PrestigeCount = new int[3];
+        public readonly double[] PrestigeBonus = new double[3];
+        public readonly double[] ArmySent = new double[3];
+        public readonly double[] LastPrestigeNetWorth = new double[3];
+        public bool MaxPrestige;
+        /// <summary>The end of the war the player's armies were sent to; null: no army sent.</summary>
+        public DateTime? ArmyWarEnd;
+        public DateTime? LastWarCollected;
+
+        public int Diamonds;
+        public int DiamondReceivedServer;
+        public int DiamondSpentServer;
+        public readonly List<int> TechCards = new List<int>();
+
+        public DateTime DailyRewardLastCollected = DateTime.MinValue;
+        public int DailyRewardDays;
+        public DateTime InvestmentPlayedDay = DateTime.MinValue;
+
+        public Clan Clan;
+        public ClanRole Role;
+        public DateTime JoinedClanAt;
+        public int FundraisingCount;
+        public int FundraisingWeekCount;
+        public DateTime FundraisingWeek = DateTime.MinValue;
+        public DateTime LastFreeContribution = DateTime.MinValue;
+
+        public readonly List<Dictionary<string, string>> SupportSaves = new List<Dictionary<string, string>>();
+
+        public Player(string token, string code)
+        {
+            Token = token;
+            Code = code;
+        }
+
+        /// <summary>The exponent of the best net worth the server knows (1e12: 12), the player's score.</summary>
+        public int NetWorthExponent
+        {
+            get { return MaxNetWorth >= 1 ? (int)Math.Floor(Math.Log10(MaxNetWorth)) : 0; }
+        }
+
+        /// <summary>The name shown in notices; the code when the player has no name.</summary>
+        public string ShownName
+        {
+            get { return Name.Length > 0 ? Name : Code; }
+        }
+
+        public void GrantDiamonds(int amount)
+        {
+            Diamonds += amount;
+            DiamondReceivedServer += amount;
+        }
+
+        /// <summary>The game checks the balance before a server spend; the server records it.</summary>
+        public void SpendDiamonds(int amount)
+        {
+            Diamonds = Math.Max(0, Diamonds - amount);
+            DiamondSpentServer += amount;
+        }
+
+        public void AddDiamondKeys(Dictionary<string, object> reply)
+        {
+            reply["diamonds"] = Diamonds;
+            reply["diamond_spent_server"] = DiamondSpentServer;
+            reply["diamond_received_server"] = DiamondReceivedServer;
+        }
+    }
+
+    internal static class Players
+    {
+        public static void Map(WebApplication app, GameState state)
+        {
+            Routes.Get(app, state, "/player/name/{playerId}", PlayerName);
+            Routes.Post(app, state, "/prestige", Prestige);
+            Routes.Post(app, state, "/world/expand", Expand);
+            Routes.Post(app, state, "/support/save", UploadSave);
+        }
+
+        public static Player Find(GameState state, string code)
+        {
+            Player player;
+            if (!state.PlayersByCode.TryGetValue((code ?? string.Empty).ToUpperInvariant(), out player))
+            {
+                throw new ServerError(404, "no player " + code);
+            }
+            return player;
+        }
+
+        static Dictionary<string, object> PlayerName(Call call)
+        {
+            Player player = Find(call.State, call.Route("playerId"));
+            return new Dictionary<string, object> { ["name"] = player.Name };
+        }
+
+        /// <summary>
+        /// Prestige of the player's current world from the net worth the server holds: the bonus
+        /// c1 * (netWorth / c2) ^ c3 is added (capped at maxPrestigeBonus), the world's army becomes
+        /// armyConstant1 * log10(netWorth) if higher (capped at maxArmyPerWorld) and is sent to the current war, and
+        /// floor(log10(netWorth / prestigeReq)) + 1 tech cards (at most 10) are drawn from the non-golden cards.
+        /// </summary>
+        static Dictionary<string, object> Prestige(Call call)
+        {
+            GameState state = call.State;
+            GameData data = state.Data;
+            Player player = call.Player;
+            bool withoutReset = call.Bool("prestige_without_reset");
+            Wars.ResolveEndedWars(state);
+            DateTime now = state.Now;
+
+            if (player.ArmyWarEnd.HasValue && player.ArmyWarEnd.Value <= now)
+            {
+                throw new ServerError(404, "the war results must be collected before prestiging");
+            }
+            int world = player.CurrentWorld;
+            if (world < 0 || world >= player.WorldCount)
+            {
+                throw new ServerError(409, "world " + world + " is not unlocked on the server");
+            }
+            double netWorth = player.NetWorth;
+            if (double.IsNaN(netWorth) || double.IsInfinity(netWorth) || netWorth > data.Number("maxMoney"))
+            {
+                throw new ServerError(417, "impossible net worth");
+            }
+            double requirement = Math.Max(data.Number("prestigeReq"), player.LastPrestigeNetWorth[world]);
+            if (netWorth < requirement)
+            {
+                throw new ServerError(409, "the net worth the server holds (" + netWorth + ") is below the prestige requirement (" + requirement + ")");
+            }
+
+            if (withoutReset)
+            {
+                player.SpendDiamonds(data.Int("prestigeDiamondCost"));
+            }
+            double maxBonus = data.Number("maxPrestigeBonus");
+            double earned = Math.Min(maxBonus, data.Number("prestigeConstant1") * Math.Pow(netWorth / data.Number("prestigeConstant2"), data.Number("prestigeConstant3")));
+            player.PrestigeBonus[world] = Math.Min(maxBonus, player.PrestigeBonus[world] + earned);
+            double army = Math.Min(data.Number("maxArmyPerWorld"), data.Number("armyConstant1") * Math.Log10(netWorth));
+            player.ArmySent[world] = Math.Max(player.ArmySent[world], army);
+            player.ArmyWarEnd = Wars.NextEnd(data, now);
+            player.PrestigeCount[world]++;
+            player.LastPrestigeNetWorth[world] = netWorth;
+            if (player.PrestigeBonus[world] >= maxBonus)
+            {
+                player.MaxPrestige = true;
+            }
+            // As the game's own count: one card, and one more per tenfold of the requirement, at most 10.
+            int cardCount = Math.Min(10, (int)Math.Floor(Math.Log10(netWorth / data.Number("prestigeReq"))) + 1);
+            List<int> cards = Rewards.DrawCards(state, player, cardCount, false);
+
+            Dictionary<string, object> reply = new Dictionary<string, object>
+            {
+                ["prestige_bonus"] = player.PrestigeBonus[world],
+                ["army_sent"] = player.ArmySent[world],
+                ["prestige_count"] = player.PrestigeCount[world],
+                ["prestige_tech_cards"] = cards,
+                ["tech_cards_count"] = player.TechCards.Count,
+                ["max_prestige"] = player.MaxPrestige,
+                ["war_ends_at"] = Routes.Iso(player.ArmyWarEnd.Value)
+            };
+            player.AddDiamondKeys(reply);
+            return reply;
+        }
+
+        /// <summary>Expanding from world_index (0 or 1) unlocks the next world once the best net worth passes its requirement.</summary>
+        static Dictionary<string, object> Expand(Call call)
+        {
+            Player player = call.Player;
+            int worldIndex = call.Int("world_index");
+            if (worldIndex != 0 && worldIndex != 1)
+            {
+                throw new ServerError(400, "only World1 and World2 can expand");
+            }
+            if (worldIndex >= player.WorldCount)
+            {
+                throw new ServerError(409, "world " + worldIndex + " is not unlocked on the server");
+            }
+            double requirement = call.State.Data.Number(worldIndex == 0 ? "world1ExpandReq" : "world2ExpandReq");
+            if (player.MaxNetWorth <= requirement)
+            {
+                throw new ServerError(409, "the best net worth the server holds (" + player.MaxNetWorth + ") does not pass " + requirement);
+            }
+            player.WorldCount = Math.Max(player.WorldCount, worldIndex + 2);
+            return new Dictionary<string, object> { ["world_count"] = player.WorldCount };
+        }
+
+        /// <summary>Keeps the uploaded saves for support, under the player.</summary>
+        static Dictionary<string, object> UploadSave(Call call)
+        {
+            Dictionary<string, string> upload = new Dictionary<string, string>
+            {
+                ["description"] = call.Text("description"),
+                ["global_save"] = call.Text("global_save"),
+                ["world1_save"] = call.Text("world1_save"),
+                ["world2_save"] = call.Text("world2_save"),
+                ["world3_save"] = call.Text("world3_save"),
+                ["uploaded_at"] = Routes.Iso(call.State.Now)
+            };
+            call.Player.SupportSaves.Add(upload);
+            return new Dictionary<string, object> { ["support_code"] = call.Player.Code };
+        }
+    }
+}
