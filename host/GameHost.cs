@@ -78,8 +78,8 @@ namespace Host
             Button button = go == null ? null : go.GetComponent<Button>();
             Toggle toggle = go == null ? null : go.GetComponent<Toggle>();
             bool done = false;
-            if (button != null && button.isActiveAndEnabled && button.interactable) { button.onClick.Invoke(); done = true; }
-            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable) { toggle.isOn = !toggle.isOn; done = true; }
+            if (button != null && button.isActiveAndEnabled && button.interactable) { Guard(button.onClick.Invoke); done = true; }
+            else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable) { Guard(() => toggle.isOn = !toggle.isOn); done = true; }
             if (!done && output != null) output.WriteLine("no active button named " + name);
             Engine.RunFrame(FrameTime);
             return done;
@@ -91,10 +91,15 @@ namespace Host
             bool done = field != null && field.isActiveAndEnabled;
             if (done) {
                 field.text = text;
-                field.onEndEdit.Invoke(field.text);
+                Guard(() => field.onEndEdit.Invoke(field.text));
             } else if (output != null) output.WriteLine("no active input field named " + name);
             Engine.RunFrame(FrameTime);
             return done;
+        }
+
+        /// <summary>As in Unity, an exception in an input handler is logged and the game goes on.</summary>
+        static void Guard(Action handler) {
+            try { handler(); } catch (Exception e) { Engine.LogException(e); }
         }
 
         /// <summary>Finds an active object by name, or by a path A/B whose last parts name it and its parents.</summary>

@@ -25,7 +25,7 @@ namespace Host
                 ps.AddComponent<ParticleSystem>();
                 return ps.AddComponent<ParticleSystemRecyclable>().gameObject;
             });
-            //Prefabs.Register();
+            Prefabs.Register();
         }
 
         static GameObject root;
@@ -198,7 +198,11 @@ namespace Host
             sunRays.AddComponent<ParticleSystem>();
             sunRays.AddComponent<SunScript>();
             for (int i = 0; i < 3; i++) Child(scenery, "Star" + i).AddComponent<StarScript>();
-            Child(scenery, "Car").AddComponent<CarScript>();
+            GameObject car = Child(scenery, "Car");
+            CarScript carScript = car.AddComponent<CarScript>();
+            carScript.Car = Child(car, "CarObject");
+            carScript.CarBody = Child(carScript.Car, "CarBody");
+            carScript.CarBody.AddComponent<tk2dSprite>();
             WorldCustomizerScript customizer = Child(scenery, "WorldCustomizer").AddComponent<WorldCustomizerScript>();
             customizer.SkyOverlay = Child(scenery, "SkyOverlay");
             customizer.SkyOverlay.AddComponent<tk2dSprite>();
@@ -212,6 +216,8 @@ namespace Host
             hudCamera.orthographicSize = Screen.height / 2f;
             hudCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10f);
             hudScript.camera = hudCamera;
+            hudScript.investmentGameButton = UI(hud, "investmentGameButton");
+            hudScript.investmentGameButton.AddComponent<Button>();
 
             PlayerListItem playerItem = UI(hud, "PlayerListItem").AddComponent<PlayerListItem>();
             GameObject upgradeText = UI(playerItem.gameObject, "upgradeText");

@@ -363,11 +363,12 @@ public class BusinessModel : Singleton<BusinessModel>, ISavableGlobal, ISavableL
 	}
 
 	/// <summary>
-	/// A double-profit time has run out. Ending the skill belongs to SkillModel:
-	/// ResetSkillCooldown(skillID) returns it to Ready, which takes its AllProfit bonus back out.
+	/// A double-profit time has run out: SkillModel returns the skill to Ready, which takes its
+	/// AllProfit bonus back out.
 	/// </summary>
 	private void DoubleProfitTimeEnded(SkillID skillID)
 	{
+		Singleton<SkillModel>.instance.ResetSkillCooldown(skillID);
 	}
 
 	public SaveDict GetSaveDictGlobal()

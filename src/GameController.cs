@@ -30,10 +30,22 @@ public class GameController : Singleton<GameController>
 		LoadGame(true);
 	}
 
+	/// <summary>
+	/// Leaving the game saves it and, on Android (the notifications go through the Android plugin),
+	/// schedules the reminders to come back; returning clears them.
+	/// </summary>
 	void OnApplicationPause(bool paused)
 	{
 		if (paused && isGameLoaded) {
 			Singleton<SaveModel>.instance.Save(true);
+		}
+		if (Application.platform != RuntimePlatform.Android) return;
+		LocalNotificationController notifications = Singleton<LocalNotificationController>.instance;
+		notifications.ClearAllLocalNotifications();
+		if (paused && isGameLoaded) {
+			notifications.SetRetentionNotification(1, LocalNotificationController.LocalNotificationType.Retention1);
+			notifications.SetRetentionNotification(3, LocalNotificationController.LocalNotificationType.Retention2);
+			notifications.SetRetentionNotification(7, LocalNotificationController.LocalNotificationType.Retention3);
 		}
 	}
 

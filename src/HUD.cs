@@ -3,17 +3,61 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The HUD canvas of PlayScene: panels are sized against it, notifications stack in its list, the
-/// menu bar switches its tabs, and its unlockable slots show the offered unlockables.
+/// menu bar switches its tabs, its unlockable slots show the offered unlockables, and its buttons
+/// open the screens that have no other opener.
 /// </summary>
 public class HUD : Singleton<HUD>
 {
 	public Camera camera;
 	public Transform notificationScrollList;
 	public MenuBar menuBar;
-	public Button dailyRewardsButton;
 	public GameObject hudScreenBlocker;
-	public GameObject investmentGameButton;
 	public UnlockableListItem[] unlockableListItems;
+
+	public Button dailyRewardsButton;
+	public GameObject investmentGameButton;
+	public Button achievementsButton;
+	public Button marketplaceButton;
+	public Button countryButton;
+	public Button supportButton;
+	public Button helpButton;
+	public Button rateGameButton;
+	public Button privacyButton;
+
+	void Awake()
+	{
+		dailyRewardsButton.onClick.AddListener(() => OpenPanel("DailyRewardPanel"));
+		investmentGameButton.GetComponent<Button>().onClick.AddListener(Singleton<PanelModel>.instance.CreateInvestmentGamePanel);
+		achievementsButton.onClick.AddListener(() => OpenPanel("AchievementPanel"));
+		marketplaceButton.onClick.AddListener(() => OpenPanel("MarketplacePanel"));
+		countryButton.onClick.AddListener(OpenCountryPanel);
+		supportButton.onClick.AddListener(() => OpenPanel("SupportPanel"));
+		helpButton.onClick.AddListener(() => OpenPanel("HelpPanel"));
+		rateGameButton.onClick.AddListener(() => OpenPanel("RateGamePanel").GetComponent<RateGamePanelScript>().InitRateGamePanel());
+		privacyButton.onClick.AddListener(() => OpenPanel("PrivacyPanel"));
+	}
+
+	GameObject OpenPanel(string prefabName)
+	{
+		GameObject panel = (GameObject)Instantiate(Resources.Load("Prefabs/" + prefabName));
+		panel.transform.SetParent(transform, false);
+		Singleton<PanelModel>.instance.ShowPanel(panel);
+		return panel;
+	}
+
+	/// <summary>
+	/// The country's standing comes from the server's country leaderboard.
+	/// </summary>
+	void OpenCountryPanel()
+	{
+		ServerAPI.CountryLeaderboard((ServerResponse response) => {
+			if (!response.IsSuccess) {
+				Singleton<PanelModel>.instance.CreateAlertPanel("INTERNET_REQUIRED");
+				return;
+			}
+			OpenPanel("CountryPanel").GetComponent<CountryPanelScript>().InitPanelData(response.GetData(), GHTime.currentTimeUTC);
+		}, true);
+	}
 
 	public void RefreshAllUnlockables()
 	{

@@ -1,5 +1,9 @@
-// Stand-in for the game's server (not rebuilt): the players it stores and their endpoints (name, prestige, world
-// expansion, support save upload), answered from what the requests sent and what the server stored.
+// Stand-in for the game's server (not rebuilt): the players it stores and their endpoints (register, sync, name,
+// prestige, world expansion, support save upload), answered from what the requests sent and what the server stored.
+// Register (no token) makes a new player with a new random token. Sync stores what the game reports (name, net worth,
+// best net worth, current world, the diamonds received and spent on the device) and answers what the server holds:
+// the worlds' prestige state, the world count, the country bonus and the diamond counts. Prestige and expansion go by
+// the net worth last synced. A player's diamonds: received - spent on the device + received - spent on the server.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,26 +18,43 @@ namespace GameServer
 
         public readonly string Token;
         public readonly string Code;
+        /// <summary>The device's advertising id sent when registering (empty for a player made by a first-seen token).</summary>
+        public string AdId = string.Empty;
         public string Name = string.Empty;
+        /// <summary>There is no address lookup here: every player is in the unknown country.</summary>
         public string CountryCode = UnknownCountry;
 
-        // What the game last told the server about its progress (the player sync, which comes with the account
-        // endpoints); until then the server knows a net worth of 0 and World1.
+        // What the game last told the server about its progress (the player sync); until then the server knows a net
+        // worth of 0 and World1. MaxNetWorth is the best net worth ever reported.
         public double NetWorth;
         public double MaxNetWorth;
         public int CurrentWorld;
+
+        // The e-mail account (Accounts.cs): empty Email: none. VerificationCode: the code of the link not followed yet.
+        public string Email = string.Empty;
+        public byte[] PasswordSalt;
+        public byte[] PasswordHash;
+        public bool EmailVerified;
+        public string VerificationCode;
 
         public int WorldCount = 1;
         public readonly int[] PrestigeCount = new int[3];
         public readonly double[] PrestigeBonus = new double[3];
         public readonly double[] ArmySent = new double[3];
         public readonly double[] LastPrestigeNetWorth = new double[3];
+        /// <summary>Per world: the server's last prestige of it reset the world (was not a prestige without reset), so
+        /// a game that missed that prestige must reset the world when it takes the server's count.</summary>
+        public readonly bool[] ResetStats = new bool[3];
+        /// <summary>Per world: grand prestiges; no endpoint makes one, so they stay 0.</summary>
+        public readonly int[] GrandPrestigeCount = new int[3];
         public bool MaxPrestige;
         /// <summary>The end of the war the player's armies were sent to; null: no army sent.</summary>
         public DateTime? ArmyWarEnd;
         public DateTime? LastWarCollected;
 
-        public int Diamonds;
+        /// <summary>The diamonds the game last reported as received (net worth titles included) and spent on the device.</summary>
+        public int DiamondsReceivedClient;
+        public int DiamondsSpentClient;
         public int DiamondReceivedServer;
         public int DiamondSpentServer;
         public readonly List<int> TechCards = new List<int>();
@@ -70,16 +91,20 @@ namespace GameServer
             get { return Name.Length > 0 ? Name : Code; }
         }
 
+        /// <summary>The balance as the game counts it: received - spent on the device plus received - spent on the server.</summary>
+        public int Diamonds
+        {
+            get { return DiamondsReceivedClient - DiamondsSpentClient + DiamondReceivedServer - DiamondSpentServer; }
+        }
+
         public void GrantDiamonds(int amount)
         {
-            Diamonds += amount;
             DiamondReceivedServer += amount;
         }
 
         /// <summary>The game checks the balance before a server spend; the server records it.</summary>
         public void SpendDiamonds(int amount)
         {
-            Diamonds = Math.Max(0, Diamonds - amount);
             DiamondSpentServer += amount;
         }
 
@@ -95,6 +120,8 @@ namespace GameServer
     {
         public static void Map(WebApplication app, GameState state)
         {
+            Routes.PostWithoutToken(app, state, "/player/register", Register);
+            Routes.Post(app, state, "/player/sync", Sync);
             Routes.Get(app, state, "/player/name/{playerId}", PlayerName);
             Routes.Post(app, state, "/prestige", Prestige);
             Routes.Post(app, state, "/world/expand", Expand);
@@ -109,6 +136,76 @@ namespace GameServer
                 throw new ServerError(404, "no player " + code);
             }
             return player;
+        }
+
+        /// <summary>A new player with a new random auth token (the game registers when it has no token yet).</summary>
+        static Dictionary<string, object> Register(Call call)
+        {
+            string adId = call.Text("ad_id");
+            if (adId.Trim().Length == 0)
+            {
+                throw new ServerError(400, "'ad_id' is empty");
+            }
+            Player player = call.State.NewPlayer();
+            player.AdId = adId;
+            return new Dictionary<string, object>
+            {
+                ["auth_token"] = player.Token,
+                ["player_code"] = player.Code,
+                ["country_code"] = player.CountryCode
+            };
+        }
+
+        /// <summary>Stores the progress the game reports and answers what the server holds for the player.</summary>
+        static Dictionary<string, object> Sync(Call call)
+        {
+            Player player = call.Player;
+            string name = call.Text("name");
+            double netWorth = call.Number("net_worth");
+            double maxNetWorth = call.Number("max_net_worth");
+            int currentWorld = call.Int("current_world");
+            int diamondsReceived = call.Int("diamonds_received");
+            int diamondsSpent = call.Int("diamonds_spent");
+            if (netWorth < 0 || maxNetWorth < 0)
+            {
+                throw new ServerError(400, "a net worth can't be negative");
+            }
+            if (currentWorld < 0 || currentWorld >= player.PrestigeCount.Length)
+            {
+                throw new ServerError(400, "no world " + currentWorld);
+            }
+            if (diamondsReceived < 0 || diamondsSpent < 0)
+            {
+                throw new ServerError(400, "a diamond count can't be negative");
+            }
+
+            player.Name = name;
+            player.NetWorth = netWorth;
+            player.MaxNetWorth = Math.Max(player.MaxNetWorth, Math.Max(maxNetWorth, netWorth));
+            player.CurrentWorld = currentWorld;
+            player.DiamondsReceivedClient = diamondsReceived;
+            player.DiamondsSpentClient = diamondsSpent;
+            Wars.ResolveEndedWars(call.State);
+
+            Dictionary<string, object> reply = new Dictionary<string, object>
+            {
+                ["player_code"] = player.Code,
+                ["country_code"] = player.CountryCode,
+                ["name"] = player.Name,
+                ["country_bonus"] = call.State.CountryOf(player.CountryCode).Bonus,
+                ["world_count"] = player.WorldCount
+            };
+            for (int i = 0; i < player.PrestigeCount.Length; i++)
+            {
+                reply["world_" + i + "_army_sent"] = player.ArmySent[i];
+                reply["world_" + i + "_grand_prestige_count"] = player.GrandPrestigeCount[i];
+                reply["world_" + i + "_net_worth"] = player.LastPrestigeNetWorth[i];
+                reply["world_" + i + "_prestige_bonus"] = player.PrestigeBonus[i];
+                reply["world_" + i + "_prestige_count"] = player.PrestigeCount[i];
+                reply["world_" + i + "_reset_stats"] = player.ResetStats[i];
+            }
+            player.AddDiamondKeys(reply);
+            return reply;
         }
 
         static Dictionary<string, object> PlayerName(Call call)
@@ -164,6 +261,7 @@ namespace GameServer
             player.ArmyWarEnd = Wars.NextEnd(data, now);
             player.PrestigeCount[world]++;
             player.LastPrestigeNetWorth[world] = netWorth;
+            player.ResetStats[world] = !withoutReset;
             if (player.PrestigeBonus[world] >= maxBonus)
             {
                 player.MaxPrestige = true;

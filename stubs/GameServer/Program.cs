@@ -4,13 +4,16 @@
 // http://127.0.0.1:5080), GameServerApp for tests that start it in-process, the in-memory state, the server's data
 // (the game's info docs) and the helpers every endpoint uses.
 // Requests: the player is named by the `Authorization: token <token>` header (no token: 401); a token seen for the
-// first time makes a new player. POST data is the JSON object body. Replies: 2xx with a JSON object whose top-level
-// keys are the data; errors: non-2xx with {"error": "text"}.
+// first time makes a new player. Two endpoints need no token: POST /player/register, which makes a new player with a
+// new random token, and GET /account/verify/{code}, the link of the verification e-mail (see Accounts.cs).
+// POST data is the JSON object body. Replies: 2xx with a JSON object whose top-level keys are the data; errors:
+// non-2xx with {"error": "text"}.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -61,6 +64,8 @@ namespace GameServer
             Clans.Map(app, state);
             Wars.Map(app, state);
             Rewards.Map(app, state);
+            Accounts.Map(app, state);
+            Purchases.Map(app, state);
             return app;
         }
 
@@ -76,6 +81,25 @@ namespace GameServer
         public static string BoundUrl(WebApplication app)
         {
             return app.Urls.First();
+        }
+
+        /// <summary>
+        /// For tests (there is no mail service): the link of the verification e-mail the server "sent" for the account
+        /// made with this e-mail and not verified yet, as the full URL on this started server
+        /// (e.g. http://127.0.0.1:41234/account/verify/AB12...); null when no verification is pending for it.
+        /// </summary>
+        public static string PendingVerificationLink(WebApplication app, string email)
+        {
+            GameState state = app.Services.GetRequiredService<GameState>();
+            lock (state)
+            {
+                Player player = state.AccountOf(email);
+                if (player == null || player.EmailVerified || player.VerificationCode == null)
+                {
+                    return null;
+                }
+                return BoundUrl(app).TrimEnd('/') + Accounts.VerifyPath(player.VerificationCode);
+            }
         }
     }
 
@@ -98,6 +122,12 @@ namespace GameServer
         public readonly Random Random = new Random();
         public readonly Dictionary<string, Player> PlayersByToken = new Dictionary<string, Player>();
         public readonly Dictionary<string, Player> PlayersByCode = new Dictionary<string, Player>();
+        /// <summary>E-mail accounts by their e-mail (trimmed, lower case).</summary>
+        public readonly Dictionary<string, Player> PlayersByEmail = new Dictionary<string, Player>();
+        /// <summary>Players waiting for their verification link to be followed, by the link's code.</summary>
+        public readonly Dictionary<string, Player> PendingVerifications = new Dictionary<string, Player>();
+        /// <summary>Store order ids whose diamonds were granted: each pays once, whoever sends it.</summary>
+        public readonly HashSet<string> CreditedOrders = new HashSet<string>(StringComparer.Ordinal);
         public readonly Dictionary<string, Clan> Clans = new Dictionary<string, Clan>();
         public readonly Dictionary<DateTime, War> Wars = new Dictionary<DateTime, War>();
         public readonly Dictionary<string, Country> Countries = new Dictionary<string, Country>();
@@ -122,11 +152,41 @@ namespace GameServer
             Player player;
             if (!PlayersByToken.TryGetValue(token, out player))
             {
-                player = new Player(token, NewCode(8, "ABCDEFGHJKLMNPQRSTUVWXYZ23456789", code => PlayersByCode.ContainsKey(code)));
-                PlayersByToken[token] = player;
-                PlayersByCode[player.Code] = player;
+                player = AddPlayer(token);
             }
             return player;
+        }
+
+        /// <summary>A new player with a new random auth token.</summary>
+        public Player NewPlayer()
+        {
+            string token;
+            do
+            {
+                token = RandomNumberGenerator.GetHexString(40, true);
+            }
+            while (PlayersByToken.ContainsKey(token));
+            return AddPlayer(token);
+        }
+
+        Player AddPlayer(string token)
+        {
+            Player player = new Player(token, NewCode(8, "ABCDEFGHJKLMNPQRSTUVWXYZ23456789", code => PlayersByCode.ContainsKey(code)));
+            PlayersByToken[token] = player;
+            PlayersByCode[player.Code] = player;
+            return player;
+        }
+
+        /// <summary>The player whose e-mail account has this e-mail; null if none.</summary>
+        public Player AccountOf(string email)
+        {
+            Player player;
+            return PlayersByEmail.TryGetValue(EmailKey(email), out player) ? player : null;
+        }
+
+        public static string EmailKey(string email)
+        {
+            return (email ?? string.Empty).Trim().ToLowerInvariant();
         }
 
         public Country CountryOf(string code)
@@ -279,7 +339,8 @@ namespace GameServer
         }
     }
 
-    /// <summary>One request being answered: who asks, the route values and the POST data.</summary>
+    /// <summary>One request being answered: who asks (null on the endpoints that need no token), the route values and
+    /// the POST data.</summary>
     internal sealed class Call
     {
         public readonly GameState State;
@@ -299,6 +360,12 @@ namespace GameServer
         {
             object value;
             return http.Request.RouteValues.TryGetValue(name, out value) && value != null ? value.ToString() : string.Empty;
+        }
+
+        /// <summary>The scheme and host the request was sent to, e.g. http://127.0.0.1:5080.</summary>
+        public string BaseUrl
+        {
+            get { return http.Request.Scheme + "://" + http.Request.Host.Value; }
         }
 
         public string Text(string key)
@@ -324,6 +391,17 @@ namespace GameServer
                 return number;
             }
             throw new ServerError(400, "'" + key + "' must be a whole number");
+        }
+
+        public double Number(string key)
+        {
+            JsonElement value = Need(key);
+            double number;
+            if (value.ValueKind == JsonValueKind.Number && value.TryGetDouble(out number) && !double.IsNaN(number) && !double.IsInfinity(number))
+            {
+                return number;
+            }
+            throw new ServerError(400, "'" + key + "' must be a number");
         }
 
         public bool Bool(string key)
@@ -352,23 +430,39 @@ namespace GameServer
     {
         public static void Get(WebApplication app, GameState state, string pattern, Func<Call, Dictionary<string, object>> handler)
         {
-            app.MapGet(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, false)));
+            app.MapGet(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, false, true)));
         }
 
         public static void Post(WebApplication app, GameState state, string pattern, Func<Call, Dictionary<string, object>> handler)
         {
-            app.MapPost(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, true)));
+            app.MapPost(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, true, true)));
         }
 
-        static async Task<IResult> Run(GameState state, HttpContext http, Func<Call, Dictionary<string, object>> handler, bool post)
+        /// <summary>An endpoint that needs no token: the handler's Call has no Player (a token sent is not read).</summary>
+        public static void GetWithoutToken(WebApplication app, GameState state, string pattern, Func<Call, Dictionary<string, object>> handler)
         {
-            string authorization = http.Request.Headers.Authorization.ToString();
-            const string prefix = "token ";
-            if (!authorization.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) || authorization.Substring(prefix.Length).Trim().Length == 0)
+            app.MapGet(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, false, false)));
+        }
+
+        /// <summary>An endpoint that needs no token: the handler's Call has no Player (a token sent is not read).</summary>
+        public static void PostWithoutToken(WebApplication app, GameState state, string pattern, Func<Call, Dictionary<string, object>> handler)
+        {
+            app.MapPost(pattern, (Func<HttpContext, Task<IResult>>)(http => Run(state, http, handler, true, false)));
+        }
+
+        static async Task<IResult> Run(GameState state, HttpContext http, Func<Call, Dictionary<string, object>> handler, bool post, bool needsToken)
+        {
+            string token = null;
+            if (needsToken)
             {
-                return Error(401, "no auth token: log in first");
+                string authorization = http.Request.Headers.Authorization.ToString();
+                const string prefix = "token ";
+                if (!authorization.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) || authorization.Substring(prefix.Length).Trim().Length == 0)
+                {
+                    return Error(401, "no auth token: log in first");
+                }
+                token = authorization.Substring(prefix.Length).Trim();
             }
-            string token = authorization.Substring(prefix.Length).Trim();
 
             Dictionary<string, JsonElement> body = new Dictionary<string, JsonElement>();
             if (post)
@@ -405,7 +499,7 @@ namespace GameServer
             {
                 try
                 {
-                    return Results.Json(handler(new Call(state, state.PlayerFor(token), http, body)));
+                    return Results.Json(handler(new Call(state, token == null ? null : state.PlayerFor(token), http, body)));
                 }
                 catch (ServerError error)
                 {

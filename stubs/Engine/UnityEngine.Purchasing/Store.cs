@@ -2,9 +2,13 @@
 // Initialize answers on the next frame with the products the game registered. A purchase answers unpaid
 // (OnPurchaseFailed with PaymentDeclined) on the next frame; only a test's own call to
 // StoreStandIn.PayNextPurchase() makes the next purchase paid, and then ProcessPurchase gets a product whose
-// receipt names a new transaction: {"Store":"StandIn","TransactionID":"<guid>","Payload":"<json>"}.
+// receipt names a new transaction: {"Store":"StandIn","TransactionID":"<guid>","Payload":"<json>"}, the payload
+// holding the purchase json {"orderId":"<guid>","productId":"<id>","purchaseToken":"<hex>"}, whose token is
+// HMAC-SHA256 over orderId + "|" + productId with the store's signing key (the game's server stand-in checks it).
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
@@ -164,6 +168,10 @@ namespace UnityEngine.Purchasing
     // of the last receipt made, which a test may hand to the server stand-in.
     public static class StoreStandIn
     {
+        // Stands for the store's signing key: the same constant is in the game's server stand-in
+        // (stubs/GameServer/Purchases.cs), which accepts a receipt only if its purchase token was signed with it.
+        private const string StoreSigningKey = "store-stand-in-signing-key-5d1f0b7c9a3e4826";
+
         private static readonly object s_Lock = new object();
         private static bool s_PayNext;
         private static string s_LastTransactionId;
@@ -202,10 +210,13 @@ namespace UnityEngine.Purchasing
         internal static string MakeReceipt(Product product)
         {
             string transactionId = Guid.NewGuid().ToString();
+            string productId = product.definition.id;
+            byte[] token = HMACSHA256.HashData(Encoding.UTF8.GetBytes(StoreSigningKey), Encoding.UTF8.GetBytes(transactionId + "|" + productId));
             string purchase = JsonConvert.SerializeObject(new Dictionary<string, object>
             {
                 { "orderId", transactionId },
-                { "productId", product.definition.id }
+                { "productId", productId },
+                { "purchaseToken", Convert.ToHexStringLower(token) }
             });
             string payload = JsonConvert.SerializeObject(new Dictionary<string, object>
             {

@@ -1,0 +1,36 @@
+// Tapping for money, the tapper's upgrades, the buy multiplier, business income, offline earnings and
+// the stats, played through the host.
+using Xunit;
+
+namespace Tests
+{
+    public class TapBusinessTests
+    {
+        [Fact]
+        public void TapsEarnMoneyAndCountInTheStats() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "tap", "tap", "tap", "click statsButton", "screen", "quit");
+            Assert.Equal("3", run.Stat("Total Taps:"));
+        }
+
+        [Fact]
+        public void UpgradeRaisesTheTappersLevelAndProfit() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "tap", "tap", "tap", "tap", "tap", "click upgradeButton", "screen", "quit");
+            Assert.Equal("Lv. 2", run.Text("PlayerListItem/levelText"));
+            Assert.Equal("2 / tap", run.Text("CurrentPPT/currentPPTText"));
+        }
+
+        [Fact]
+        public void BuyMultiplierSwitchesTheUpgradeAmount() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "click toggleButton", "click buyMultiplierButton", "click x100Toggle", "screen", "quit");
+            Assert.Equal("x10", run.Text("UpgradeToggleButton/toggleText"));
+            Assert.Equal("Buy x100", run.Text("BuyMultiplierButton/buttonText"));
+        }
+
+        [Fact]
+        public void BusinessesEarnTheirIncomeEverySecond() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 11", "click statsButton", "screen", "quit");
+            Assert.Equal("8 / sec", run.Text("CurrentPPS/currentPPSText"));
+            Assert.InRange(double.Parse(run.Stat("Total Profit:")), 40, 88);
+        }
+    }
+}
