@@ -102,10 +102,16 @@ namespace Host
             try { handler(); } catch (Exception e) { Engine.LogException(e); }
         }
 
-        /// <summary>Finds an active object by name, or by a path A/B whose last parts name it and its parents.</summary>
+        /// <summary>
+        /// Finds an active object by name, or by a path A/B whose last parts name it and its parents: the
+        /// newest such object, or with NAME#N the N-th from the oldest (rows of a list share one name).
+        /// </summary>
         public static GameObject FindActive(string name) {
+            int hash = name.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
             string[] parts = name.Split('/');
-            return Engine.LiveObjects().LastOrDefault(go => go.activeInHierarchy && PathEndsWith(go, parts));
+            GameObject[] found = Engine.LiveObjects().Where(go => go.activeInHierarchy && PathEndsWith(go, parts)).ToArray();
+            return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
         }
 
         private static bool PathEndsWith(GameObject go, string[] parts) {

@@ -15,6 +15,7 @@ public class FairyController : Singleton<FairyController>
 	{
 		// Each opened chest is one rocket caught (the statistics' "Rockets Caught").
 		Singleton<AchievementModel>.instance.statsFairyClicked++;
+		Singleton<AchievementModel>.instance.RefreshAchievement(AchievementType.FairyPresent);
 
 		List<FairyBonusInfo> bonuses = GetAvailableBonuses();
 		float totalChance = 0f;
