@@ -24,6 +24,15 @@ namespace Host
 
         public void Start() {
             Engine.LoadScene("LoadingScene");
+            Frame();
+        }
+
+        /// <summary>
+        /// One frame; the server's replies to requests sent so far arrive first, so a piped script plays
+        /// the same every time.
+        /// </summary>
+        public static void Frame() {
+            Engine.WaitForWork(TimeSpan.FromSeconds(10));
             Engine.RunFrame(FrameTime);
         }
 
@@ -64,13 +73,13 @@ namespace Host
 
         public void Tap(Vector2 point) {
             Engine.SetTouch(0, point, TouchPhase.Began);
-            Engine.RunFrame(FrameTime);
+            Frame();
             Engine.SetTouch(0, point, TouchPhase.Ended);
-            Engine.RunFrame(FrameTime);
+            Frame();
         }
 
         public void Wait(float seconds) {
-            for (float t = 0f; t < seconds - 1e-4f; t += FrameTime) Engine.RunFrame(FrameTime);
+            for (float t = 0f; t < seconds - 1e-4f; t += FrameTime) Frame();
         }
 
         public bool Click(string name, TextWriter output = null) {
@@ -81,7 +90,7 @@ namespace Host
             if (button != null && button.isActiveAndEnabled && button.interactable) { Guard(button.onClick.Invoke); done = true; }
             else if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable) { Guard(() => toggle.isOn = !toggle.isOn); done = true; }
             if (!done && output != null) output.WriteLine("no active button named " + name);
-            Engine.RunFrame(FrameTime);
+            Frame();
             return done;
         }
 
@@ -93,7 +102,7 @@ namespace Host
                 field.text = text;
                 Guard(() => field.onEndEdit.Invoke(field.text));
             } else if (output != null) output.WriteLine("no active input field named " + name);
-            Engine.RunFrame(FrameTime);
+            Frame();
             return done;
         }
 

@@ -241,6 +241,7 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 		adID = saveDict.GetValueOrDefault("adID", Guid.NewGuid().ToString("N"));
 		authToken = saveDict.GetValueOrDefault("authToken", string.Empty);
 		displayName = saveDict.GetValueOrDefault("displayName", string.Empty);
+		if (DisplayNameChangedDelegate != null) DisplayNameChangedDelegate();
 		email = saveDict.GetValueOrDefault("email", string.Empty);
 		countryCode = saveDict.GetValueOrDefault("countryCode", string.Empty);
 		supportCode = saveDict.GetValueOrDefault("supportCode", string.Empty);

@@ -27,8 +27,9 @@ public class ZendeskController : Singleton<ZendeskController>
         if(!isInit)
             Init();
 
-        // Open help center
-        GHPlugin.OpenZendeskHelpCenter();
+        // Open help center; the help centre is the Android plugin's, so there is none on other platforms.
+        if(Application.platform == RuntimePlatform.Android)
+            GHPlugin.OpenZendeskHelpCenter();
     }
 
     public void OpenExistingTickets()

@@ -54,6 +54,7 @@ namespace BestHTTP
         {
             HttpRequestMessage message = BuildMessage();
             int sentGeneration = generation;
+            UnityEngine.Engine.BeginWork();
             Task.Run(async () =>
             {
                 HTTPResponse response = null;
@@ -74,7 +75,7 @@ namespace BestHTTP
                 {
                     message.Dispose();
                 }
-                UnityEngine.Engine.Post(() =>
+                UnityEngine.Engine.EndWork(() =>
                 {
                     if (callback != null && sentGeneration == generation)
                     {

@@ -1,5 +1,5 @@
 // Stand-in for the GameAnalytics SDK (namespace GameAnalyticsSDK): no analytics service is here, so each event is only
-// recorded, as one line in Calls, and nothing is sent.
+// recorded, as one line in Calls and in the log, and nothing is sent.
 using System.Collections.Generic;
 
 namespace GameAnalyticsSDK
@@ -9,6 +9,12 @@ namespace GameAnalyticsSDK
         /// <summary>Each event asked for, in order; cleared by UnityEngine.Engine.Reset().</summary>
         public static readonly List<string> Calls = new List<string>();
 
+        static void Record(string call)
+        {
+            Calls.Add(call);
+            UnityEngine.Debug.Log("GameAnalytics: " + call);
+        }
+
         static GameAnalytics()
         {
             UnityEngine.Engine.Resetting += () => Calls.Clear();
@@ -16,22 +22,22 @@ namespace GameAnalyticsSDK
 
         public static void NewBusinessEvent(string currency, int amount, string itemType, string itemId, string cartType)
         {
-            Calls.Add("NewBusinessEvent " + currency + " " + amount + " " + itemType + " " + itemId + " " + cartType);
+            Record("NewBusinessEvent " + currency + " " + amount + " " + itemType + " " + itemId + " " + cartType);
         }
 
         public static void NewBusinessEventGooglePlay(string currency, int amount, string itemType, string itemId, string cartType, string receipt, string signature)
         {
-            Calls.Add("NewBusinessEventGooglePlay " + currency + " " + amount + " " + itemType + " " + itemId + " " + cartType);
+            Record("NewBusinessEventGooglePlay " + currency + " " + amount + " " + itemType + " " + itemId + " " + cartType);
         }
 
         public static void NewDesignEvent(string eventName)
         {
-            Calls.Add("NewDesignEvent " + eventName);
+            Record("NewDesignEvent " + eventName);
         }
 
         public static void NewResourceEvent(GA_Resource.GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
         {
-            Calls.Add("NewResourceEvent " + flowType + " " + currency + " " + amount + " " + itemType + " " + itemId);
+            Record("NewResourceEvent " + flowType + " " + currency + " " + amount + " " + itemType + " " + itemId);
         }
     }
 }

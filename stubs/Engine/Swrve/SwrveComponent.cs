@@ -30,6 +30,6 @@ public class SwrveComponent
 
     public void Init()
     {
-        SDK.Calls.Add("Init");
+        SDK.Record("Init");
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Swrve SDK's SwrveSDK (global namespace, as the game names it): no Swrve service is here, so each
-// call is only recorded, as one line in Calls, and nothing is sent.
+// call is only recorded, as one line in Calls and in the log, and nothing is sent.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,24 +8,30 @@ public class SwrveSDK
     /// <summary>Each call asked for, in order (a new SwrveSDK after UnityEngine.Engine.Reset()).</summary>
     public readonly List<string> Calls = new List<string>();
 
+    internal void Record(string call)
+    {
+        Calls.Add(call);
+        UnityEngine.Debug.Log("Swrve: " + call);
+    }
+
     public void NamedEvent(string name, Dictionary<string, string> payload = null)
     {
-        Calls.Add("NamedEvent " + name + Text(payload));
+        Record("NamedEvent " + name + Text(payload));
     }
 
     public void UserUpdate(Dictionary<string, string> attributes)
     {
-        Calls.Add("UserUpdate" + Text(attributes));
+        Record("UserUpdate" + Text(attributes));
     }
 
     public void Purchase(string item, string currency, int cost, int quantity)
     {
-        Calls.Add("Purchase " + item + " " + currency + " " + cost + " " + quantity);
+        Record("Purchase " + item + " " + currency + " " + cost + " " + quantity);
     }
 
     public void Iap(int quantity, string productId, double productPrice, string currency, IapRewards rewards)
     {
-        Calls.Add("Iap " + quantity + " " + productId + " " + productPrice + " " + currency + " " + rewards);
+        Record("Iap " + quantity + " " + productId + " " + productPrice + " " + currency + " " + rewards);
     }
 
     static string Text(Dictionary<string, string> values)

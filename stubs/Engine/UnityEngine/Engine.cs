@@ -5,6 +5,8 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -46,6 +48,22 @@ namespace UnityEngine
 
         /// <summary>Runs a function on the game thread at the start of the next frame (thread-safe).</summary>
         public static void Post(Action action) { posted.Enqueue(action); }
+
+        private static int workInFlight;
+
+        /// <summary>Work that runs off the game thread (a request) has started; EndWork posts its result.</summary>
+        internal static void BeginWork() { Interlocked.Increment(ref workInFlight); }
+
+        internal static void EndWork(Action result) {
+            Post(result);
+            Interlocked.Decrement(ref workInFlight);
+        }
+
+        /// <summary>Waits, in real time and at most timeout, until the work sent off the game thread has come back.</summary>
+        public static void WaitForWork(TimeSpan timeout) {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (Volatile.Read(ref workInFlight) > 0 && watch.Elapsed < timeout) Thread.Sleep(1);
+        }
 
         /// <summary>All live objects of the scene, in creation order.</summary>
         public static IEnumerable<GameObject> LiveObjects() { return liveObjects.Where(go => !go.destroyed).ToArray(); }

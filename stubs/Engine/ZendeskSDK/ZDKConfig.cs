@@ -27,12 +27,12 @@ namespace ZendeskSDK
 
         public void InitializeWithAppId(string appId, string zendeskUrl, string clientId)
         {
-            ZDKRequests.Calls.Add("InitializeWithAppId " + appId + " " + zendeskUrl + " " + clientId);
+            ZDKRequests.Record("InitializeWithAppId " + appId + " " + zendeskUrl + " " + clientId);
         }
 
         public void AuthenticateAnonymousIdentity(string name, string email, string externalId)
         {
-            ZDKRequests.Calls.Add("AuthenticateAnonymousIdentity " + name + " " + email + " " + externalId);
+            ZDKRequests.Record("AuthenticateAnonymousIdentity " + name + " " + email + " " + externalId);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Zendesk SDK's ZDKRequests (namespace ZendeskSDK): no support service is here, so no screen opens;
-// each call is only recorded, as one line in Calls.
+// each call is only recorded, as one line in Calls and in the log.
 using System.Collections.Generic;
 
 namespace ZendeskSDK
@@ -9,6 +9,13 @@ namespace ZendeskSDK
         /// <summary>Each Zendesk call asked for, in order; cleared by UnityEngine.Engine.Reset().</summary>
         public static readonly List<string> Calls = new List<string>();
 
+        /// <summary>Keeps the call and writes it to the log.</summary>
+        internal static void Record(string call)
+        {
+            Calls.Add(call);
+            UnityEngine.Debug.Log("Zendesk: " + call);
+        }
+
         static ZDKRequests()
         {
             UnityEngine.Engine.Resetting += () => Calls.Clear();
@@ -16,13 +23,13 @@ namespace ZendeskSDK
 
         public static void ShowRequestList()
         {
-            Calls.Add("ShowRequestList");
+            Record("ShowRequestList");
         }
 
         public static void ShowRequestCreation(ZDKRequestCreationConfig config)
         {
             string tags = config.Tags == null ? string.Empty : string.Join(",", config.Tags);
-            Calls.Add("ShowRequestCreation subject=" + config.RequestSubject + " tags=" + tags + " info=" + config.AdditionalRequestInfo);
+            Record("ShowRequestCreation subject=" + config.RequestSubject + " tags=" + tags + " info=" + config.AdditionalRequestInfo);
         }
     }
 }
