@@ -27,11 +27,24 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 	void Awake()
 	{
 		Singleton<GameController>.instance.GameLoadedDelegate += GameLoadedHandler;
+		ServerRequest.OnNeedToLogin += NeedToLoginHandler;
 	}
 
 	void OnDestroy()
 	{
 		Singleton<GameController>.instance.GameLoadedDelegate -= GameLoadedHandler;
+		ServerRequest.OnNeedToLogin -= NeedToLoginHandler;
+	}
+
+	/// <summary>
+	/// The server refused the token: it is dropped and the player registers again. Without a token
+	/// the registration is already on its way.
+	/// </summary>
+	void NeedToLoginHandler()
+	{
+		if (string.IsNullOrEmpty(authToken)) return;
+		authToken = string.Empty;
+		SyncPlayer();
 	}
 
 	void GameLoadedHandler(bool isNewGame, bool isNewWorld)

@@ -3,6 +3,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Engine")]
     public class DataRuleTests
     {
         [Fact]

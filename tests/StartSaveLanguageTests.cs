@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("Engine")]
     public class StartSaveLanguageTests
     {
         static CryptoController Crypto() { return new GameObject("crypto").AddComponent<CryptoController>(); }

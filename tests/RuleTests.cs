@@ -1,0 +1,78 @@
+// The rules the jobs rest on, played in-process through the host: the tap cap, spending and the Max
+// multiplier, the server response cache, and a refused token.
+using System;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    [CollectionDefinition("Engine", DisableParallelization = true)]
+    public class EngineCollection { }
+
+    [Collection("Engine")]
+    public class RuleTests : IClassFixture<ServerFixture>
+    {
+        readonly ServerFixture server;
+
+        public RuleTests(ServerFixture server) { this.server = server; }
+
+        GameHost StartGame() {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+            Environment.CurrentDirectory = GameRun.NewFolder();
+            GameHost host = new GameHost();
+            host.Start();
+            host.Wait(2);
+            return host;
+        }
+
+        [Fact]
+        public void TapsPastTheCapInAQuarterSecondPayNothing() {
+            StartGame();
+            Vector2 stage = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended }) {
+                for (int finger = 0; finger < 10; finger++) Engine.SetTouch(finger, stage, phase);
+                GameHost.Frame();
+            }
+            // maxTapsPerSec 20 allows 5 a quarter second; the check lets the count reach one more.
+            Assert.Equal(6, AchievementModel.instance.statsTaps);
+        }
+
+        [Fact]
+        public void SpendingNeedsTheMoneyAndMaxBuysWhatItCovers() {
+            StartGame();
+            PlayerModel player = PlayerModel.instance;
+            player.AddMoney(player.GetUpgradeCost(3) - player.money);
+            Assert.False(player.CheckEnoughMoneyThenSpend(player.money + 1));
+            int level = player.level;
+            player.Upgrade(UpgradeAmount.UpgradeMax);
+            Assert.Equal(level + 3, player.level);
+            Assert.True(player.money < 1);
+        }
+
+        [Fact]
+        public void CachedResponseExpiresWithTheGameClock() {
+            StartGame();
+            ServerResponse response = ServerResponse.Parse("/leaderboard/global", null, null);
+            ServerCache.Save("GlobalLeaderboard", 300, response);
+            Assert.Same(response, ServerCache.Retrieve("GlobalLeaderboard"));
+            Engine.RunFrame(301f);
+            Assert.Null(ServerCache.Retrieve("GlobalLeaderboard"));
+        }
+
+        [Fact]
+        public void RequestWithoutATokenRaisesNeedToLoginWithItsErrorCode() {
+            StartGame();
+            AccountModel.instance.authToken = string.Empty;
+            bool needToLogin = false;
+            OnNeedToLoginDelegate handler = () => needToLogin = true;
+            ServerRequest.OnNeedToLogin += handler;
+            ServerResponse answer = null;
+            ServerAPI.ClanList(response => answer = response);
+            for (int i = 0; i < 3 && answer == null; i++) GameHost.Frame();
+            ServerRequest.OnNeedToLogin -= handler;
+            Assert.True(needToLogin);
+            Assert.Equal("401", answer.ErrorCode);
+        }
+    }
+}
