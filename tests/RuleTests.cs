@@ -1,5 +1,5 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, spending and the Max
-// multiplier, the server response cache, and a refused token.
+// multiplier, the weekly war's end, the server response cache, and a refused token.
 using System;
 using Host;
 using UnityEngine;
@@ -48,6 +48,15 @@ namespace Tests
             player.Upgrade(UpgradeAmount.UpgradeMax);
             Assert.Equal(level + 3, player.level);
             Assert.True(player.money < 1);
+        }
+
+        [Fact]
+        public void NextWarEndsOnTheWeeklyDayAndHour() {
+            StartGame();
+            DateTime end = CountryModel.instance.nextWarEndTime;
+            Assert.Equal((DayOfWeek)ServerVarsModel.warEndDayOfWeek, end.DayOfWeek);
+            Assert.Equal(ServerVarsModel.warEndHour, end.Hour);
+            Assert.InRange((end - GHTime.currentTimeUTC).TotalMinutes, -5, 7 * 24 * 60);
         }
 
         [Fact]
