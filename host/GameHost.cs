@@ -95,6 +95,12 @@ namespace Host
         }
 
         public bool Type(string name, string text, TextWriter output = null) {
+            if (name == "keyboard") {
+                bool typed = TouchScreenKeyboard.Submit(text);
+                if (!typed && output != null) output.WriteLine("no open keyboard");
+                Frame();
+                return typed;
+            }
             GameObject go = FindActive(name);
             InputField field = go == null ? null : go.GetComponent<InputField>();
             bool done = field != null && field.isActiveAndEnabled;

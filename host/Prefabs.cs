@@ -46,6 +46,11 @@ namespace Host
 
             // Loaded by other code.
             P("FundingPanel", () => Done(Panel<FundingPanel>("FundingPanel")));
+            P("TechCardPanelAll", () => {
+                TechCardPanelAllScript cards = Panel<TechCardPanelAllScript>("TechCardPanelAll");
+                cards.techCardItemForAllTechPanelPrefab = Load("TechCardItemForAllTechPanel");
+                return Done(cards);
+            });
             P("NewTechnologyPanel", NewTechnologyPanel);
             P("DiamondDisplay", () => Done(Root<DiamondUI>("DiamondDisplay")));
             P("Notification", () => Done(Root<Notification>("Notification")));

@@ -285,7 +285,6 @@ namespace Host
             twitter.url = "https://twitter.com/";
 
             menuBar.techsPanel = UI(bar, "TechsPanel");
-            menuBar.techsPanel.AddComponent<TechCardPanelAllScript>().techCardItemForAllTechPanelPrefab = Prefab("Prefabs/TechCardItemForAllTechPanel");
         }
 
         static MenuBarButton MenuBarButton(GameObject bar, string name, string labelKey, UnityEngine.Events.UnityAction pressed) {

@@ -33,7 +33,7 @@ public class Clan
 	}
 
 	/// <summary>
-	/// Keyed by player ID. Never null.
+	/// Keyed by player ID. Null until the member list is fetched (or a member is set).
 	/// </summary>
 	public Dictionary<string, ClanMember> ClanMembers
 	{
@@ -47,7 +47,7 @@ public class Clan
 	public double fundraisingNextBonus;
 	public bool leveledUpToday;
 
-	private Dictionary<string, ClanMember> clanMembers = new Dictionary<string, ClanMember>();
+	private Dictionary<string, ClanMember> clanMembers;
 
 	public Clan()
 	{
@@ -78,15 +78,19 @@ public class Clan
 	/// </summary>
 	public void SetMember(ClanMember member)
 	{
+		if (clanMembers == null)
+		{
+			clanMembers = new Dictionary<string, ClanMember>();
+		}
 		clanMembers[member.playerID] = member;
 	}
 
 	/// <summary>
-	/// Replaces all members; null leaves the clan with none.
+	/// Replaces all members; null leaves them to be fetched.
 	/// </summary>
 	public void SetMembers(Dictionary<string, ClanMember> members)
 	{
-		clanMembers = members ?? new Dictionary<string, ClanMember>();
+		clanMembers = members;
 	}
 
 	/// <summary>

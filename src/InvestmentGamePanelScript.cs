@@ -124,6 +124,7 @@ public class InvestmentGamePanelScript : PanelScript {
 					Singleton<GameModel>.instance.investmentGameIsEarlySet = response.GetBool("early_buildings", false);
 					Singleton<GameModel>.instance.investmentGameRumorLastPulled = GHTime.currentTimeUTC;
 					SetBusinessIconImages(Singleton<GameModel>.instance.investmentGameIsEarlySet);
+					SetRumorText();
 
 					panelContainer.SetActive(true);
 					Singleton<SaveModel>.instance.Save(true);

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The HUD's menu bar: a button per tab opens its panel, and a second press closes it.
+/// The HUD's menu bar: a button per tab opens its panel, and a second press closes it. The Techs tab
+/// lays out the cards held at each opening.
 /// </summary>
 public class MenuBar : MonoBehaviour
 {
@@ -24,6 +25,13 @@ public class MenuBar : MonoBehaviour
 
 	public void SwitchTab(Tab tab, bool useAnimation)
 	{
+		if (tab == Tab.Techs && activeTab != Tab.Techs) {
+			GameObject cards = (GameObject)Instantiate(Resources.Load("Prefabs/TechCardPanelAll"));
+			cards.transform.SetParent(techsPanel.transform, false);
+			cards.GetComponent<TechCardPanelAllScript>().InitTechCardPanelAllScript();
+		} else if (tab != Tab.Techs) {
+			foreach (Transform cards in techsPanel.transform) Destroy(cards.gameObject);
+		}
 		activeTab = tab;
 		perksPanel.SetActive(tab == Tab.Perks);
 		techsPanel.SetActive(tab == Tab.Techs);

@@ -242,7 +242,27 @@ namespace UnityEngine
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
         {
-            return new TouchScreenKeyboard(text);
+            opened = new TouchScreenKeyboard(text);
+            return opened;
+        }
+
+        private static TouchScreenKeyboard opened;
+
+        static TouchScreenKeyboard()
+        {
+            Engine.Resetting += () => opened = null;
+        }
+
+        /// <summary>Host-only (not Unity's): the player types text on the open keyboard and presses done; false when none is open.</summary>
+        public static bool Submit(string text)
+        {
+            TouchScreenKeyboard keyboard = opened;
+            opened = null;
+            if (keyboard == null || !keyboard.active) return false;
+            keyboard.text = text;
+            keyboard.active = false;
+            keyboard.done = true;
+            return true;
         }
 
         public string text { get; set; }
