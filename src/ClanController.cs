@@ -113,9 +113,9 @@ public class ClanController : Singleton<ClanController>
 		}
 		else
 		{
-			// On failure the refund amount is ServerVarsModel.techPackDiamondCost and the player
+			// On failure the clan's price is refunded and the player
 			// is then re-synced from the server.
-			Singleton<IAPModel>.instance.RefundDiamondSpentServer(ServerVarsModel.techPackDiamondCost);
+			Singleton<IAPModel>.instance.RefundDiamondSpentServer(clanSaleActive ? ServerVarsModel.createClanSaleCost : ServerVarsModel.createClanCost);
 			Singleton<AccountModel>.instance.SyncPlayer();
 			// Error 406 is shown to the player as the clan name already being taken.
 			if (!string.IsNullOrEmpty(serverResponse.ErrorCode) && serverResponse.ErrorCode.Equals("406"))

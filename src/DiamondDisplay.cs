@@ -17,8 +17,10 @@ public static class DiamondDisplay
 	/// </summary>
 	public static void Show(float fadeInTime = 0.2f)
 	{
-		if (!FindDisplay()) {
-			return;
+		if (display == null) {
+			GameObject made = (GameObject)Object.Instantiate(Resources.Load(PREFAB_PATH));
+			made.transform.SetParent(Singleton<HUD>.instance.transform, false);
+			display = made.GetComponent<DiamondUI>();
 		}
 		GameObject displayObject = display.gameObject;
 		LeanTween.cancel(displayObject);
@@ -45,25 +47,5 @@ public static class DiamondDisplay
 		LeanTween.alpha(displayObject, 0f, FADE_OUT_TIME).setOnComplete(() => {
 			displayObject.SetActive(false);
 		});
-	}
-
-	static bool FindDisplay()
-	{
-		if (display != null) {
-			return true;
-		}
-		Object prefab = Resources.Load(PREFAB_PATH);
-		if (prefab == null) {
-			Debug.LogWarning("DiamondDisplay: no prefab at " + PREFAB_PATH);
-			return false;
-		}
-		GameObject displayObject = (GameObject)Object.Instantiate(prefab);
-		displayObject.transform.SetParent(Singleton<HUD>.instance.transform, false);
-		display = displayObject.GetComponent<DiamondUI>();
-		if (display == null) {
-			Debug.LogWarning("DiamondDisplay: the prefab at " + PREFAB_PATH + " has no DiamondUI");
-			Object.Destroy(displayObject);
-		}
-		return display != null;
 	}
 }

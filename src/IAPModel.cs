@@ -340,12 +340,7 @@ public class IAPModel : Singleton<IAPModel>, ISavableGlobal
 
 	void ShowFundingPanel(int diamondsNeeded)
 	{
-		UnityEngine.Object prefab = Resources.Load(FUNDING_PANEL_PREFAB);
-		if (prefab == null) {
-			Singleton<PanelModel>.instance.CreateAlertPanel("NOT_ENOUGH_DIAMONDS");
-			return;
-		}
-		GameObject panel = (GameObject)Instantiate(prefab);
+		GameObject panel = (GameObject)Instantiate(Resources.Load(FUNDING_PANEL_PREFAB));
 		panel.transform.SetParent(Singleton<HUD>.instance.transform, false);
 		Singleton<PanelModel>.instance.ShowPanel(panel);
 		panel.GetComponent<FundingPanel>().InitPanel(diamondsNeeded);

@@ -356,18 +356,10 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 		if (newTechnologyPanel != null) {
 			return;
 		}
-		UnityEngine.Object prefab = Resources.Load(NEW_TECHNOLOGY_PANEL_PREFAB);
-		if (prefab == null) {
-			ShowNewCardsAnimation();
-			return;
-		}
-		newTechnologyPanel = (GameObject)Instantiate(prefab);
+		newTechnologyPanel = (GameObject)Instantiate(Resources.Load(NEW_TECHNOLOGY_PANEL_PREFAB));
 		newTechnologyPanel.transform.SetParent(Singleton<HUD>.instance.transform, false);
 		Singleton<PanelModel>.instance.ShowPanel(newTechnologyPanel);
-		PanelScript panelScript = newTechnologyPanel.GetComponent<PanelScript>();
-		if (panelScript != null) {
-			panelScript.SetTitle("NEW_TECH_DISCOVERY");
-		}
+		newTechnologyPanel.GetComponent<PanelScript>().SetTitle("NEW_TECH_DISCOVERY");
 	}
 
 	/// <summary>
@@ -419,16 +411,11 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 	public void ShowCardInfo2(TechInfo info, bool isNew)
 	{
 		PanelScript panel = Singleton<PanelModel>.instance.CreateAlertPanel(string.Empty, string.Empty);
-		if (panel == null) {
-			return;
-		}
 		string title = info.GetCardName();
 		if (isNew) {
 			title = LocalizationModel.GetLocalizedString("NEW") + "! " + title;
 		}
-		if (panel.title != null) {
-			panel.title.text = title;
-		}
+		panel.title.text = title;
 
 		string text = info.GetDescription();
 		string setName = info.GetSetName();
@@ -442,9 +429,7 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 			float amount = info.level > 0 ? info.amount[i] : info.baseAmount[i];
 			text += "\n" + LocalizationModel.GetLocalizedString("TECH_BONUS_" + info.bonusType[i]) + " x" + amount.ToString("0.##", CultureInfo.InvariantCulture);
 		}
-		if (panel.description != null) {
-			panel.description.text = text;
-		}
+		panel.description.text = text;
 	}
 
 	#endregion
