@@ -1,6 +1,7 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, spending and the Max
-// multiplier, the weekly war's end, the server response cache, and a refused token.
+// multiplier, the weekly war's end, the forum's cache, the server response cache, and a refused token.
 using System;
+using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -57,6 +58,17 @@ namespace Tests
             Assert.Equal((DayOfWeek)ServerVarsModel.warEndDayOfWeek, end.DayOfWeek);
             Assert.Equal(ServerVarsModel.warEndHour, end.Hour);
             Assert.InRange((end - GHTime.currentTimeUTC).TotalMinutes, -5, 7 * 24 * 60);
+        }
+
+        [Fact]
+        public void ForumKeepsTheNewest200Messages() {
+            StartGame();
+            List<ForumMessage> messages = new List<ForumMessage>();
+            for (long id = 230; id >= 1; id--) messages.Add(new ForumMessage { messageId = id });
+            ClanModel.instance.AppendMessages(messages, 230);
+            List<ForumMessage> kept = ClanModel.instance.GetForumMessages();
+            Assert.Equal(200, kept.Count);
+            Assert.Equal(31, kept[0].messageId);
         }
 
         [Fact]
