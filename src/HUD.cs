@@ -2,13 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The HUD canvas of PlayScene: panels are sized against it, notifications stack in its list, the
-/// menu bar switches its tabs, its unlockable slots show the offered unlockables, and its buttons
-/// open the screens that have no other opener.
+/// The HUD canvas of PlayScene: it shows the player's money, panels are sized against it,
+/// notifications stack in its list, the menu bar switches its tabs, its unlockable slots show the
+/// offered unlockables, and its buttons open the screens that have no other opener.
 /// </summary>
 public class HUD : Singleton<HUD>
 {
 	public Camera camera;
+	public Text moneyText;
 	public Transform notificationScrollList;
 	public MenuBar menuBar;
 	public GameObject hudScreenBlocker;
@@ -26,6 +27,7 @@ public class HUD : Singleton<HUD>
 
 	void Awake()
 	{
+		Singleton<PlayerModel>.instance.SlowMoneyChangedDelegate += MoneyChangedHandler;
 		dailyRewardsButton.onClick.AddListener(() => OpenPanel("DailyRewardPanel"));
 		investmentGameButton.GetComponent<Button>().onClick.AddListener(Singleton<PanelModel>.instance.CreateInvestmentGamePanel);
 		achievementsButton.onClick.AddListener(() => OpenPanel("AchievementPanel"));
@@ -35,6 +37,16 @@ public class HUD : Singleton<HUD>
 		helpButton.onClick.AddListener(() => OpenPanel("HelpPanel"));
 		rateGameButton.onClick.AddListener(() => OpenPanel("RateGamePanel").GetComponent<RateGamePanelScript>().InitRateGamePanel());
 		privacyButton.onClick.AddListener(() => OpenPanel("PrivacyPanel"));
+	}
+
+	void OnDestroy()
+	{
+		Singleton<PlayerModel>.instance.SlowMoneyChangedDelegate -= MoneyChangedHandler;
+	}
+
+	void MoneyChangedHandler(double money)
+	{
+		moneyText.text = "$" + TeltaRel.ShowDoubleInShortString(money);
 	}
 
 	GameObject OpenPanel(string prefabName)

@@ -10,6 +10,7 @@ namespace Tests
         public void TapsEarnMoneyAndCountInTheStats() {
             GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "tap", "tap", "tap", "click statsButton", "screen", "quit");
             Assert.Equal("3", run.Stat("Total Taps:"));
+            Assert.StartsWith("$", run.Text("HUD/moneyText"));
         }
 
         [Fact]
