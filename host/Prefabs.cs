@@ -521,6 +521,7 @@ namespace Host
             Under(panel, Field(panel, "newCardContainer"),
                 "newCardTitle", "newCardDescritpion", "newCardTimer", "newCardDiamondIcon", "newCardLockIcon", "newCard");
             Under(panel, Field(panel, "boosterContainer"), "boosterButton", "boosterTitleText", "boosterDescriptionText");
+            Done(panel.newCardLockIcon.AddComponent<TechCardLockedScript>());
             return Done(panel);
         }
 
