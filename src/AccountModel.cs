@@ -131,10 +131,10 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 	{
 		switch (accountStatus) {
 		case AccountStatus.None:
-			CreatePanel<GHAccountCreatePanelScript>("GHAccountCreatePanel");
+			Singleton<PanelModel>.instance.CreatePanel<GHAccountCreatePanelScript>("GHAccountCreatePanel");
 			break;
 		case AccountStatus.Unverified:
-			CreatePanel<GHAccountVerifyPanelScript>("GHAccountVerifyPanel");
+			Singleton<PanelModel>.instance.CreatePanel<GHAccountVerifyPanelScript>("GHAccountVerifyPanel");
 			break;
 		default:
 			Singleton<PanelModel>.instance.CreateAlertPanel(email, "ACCOUNT");
@@ -142,17 +142,9 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 		}
 	}
 
-	T CreatePanel<T>(string prefabName) where T : PanelScript
-	{
-		GameObject panel = (GameObject)Instantiate(Resources.Load("Prefabs/" + prefabName));
-		panel.transform.SetParent(Singleton<HUD>.instance.transform, false);
-		Singleton<PanelModel>.instance.ShowPanel(panel);
-		return panel.GetComponent<T>();
-	}
-
 	void ShowLoginPanel(string titleKey, GHAccountLoginPanelScript.SubmitDelegate submit)
 	{
-		CreatePanel<GHAccountLoginPanelScript>("GHAccountLoginPanel").InitPanel(titleKey, submit);
+		Singleton<PanelModel>.instance.CreatePanel<GHAccountLoginPanelScript>("GHAccountLoginPanel").InitPanel(titleKey, submit);
 	}
 
 	public void CreateAccountWithEmail(Action success, Action fail)
@@ -206,7 +198,7 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 
 	public void CreateImportProgressPanel(Action success, Action fail)
 	{
-		CreatePanel<GHAccountImportPanelScript>("GHAccountImportPanel").InitPanel(success, fail);
+		Singleton<PanelModel>.instance.CreatePanel<GHAccountImportPanelScript>("GHAccountImportPanel").InitPanel(success, fail);
 	}
 
 	/// <summary>

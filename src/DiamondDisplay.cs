@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class DiamondDisplay
 {
-	private const string PREFAB_PATH = "Prefabs/DiamondDisplay";
+	private const string PREFAB_NAME = "DiamondDisplay";
 	private const float FADE_OUT_TIME = 0.2f;
 
 	private static DiamondUI display;
@@ -18,9 +18,7 @@ public static class DiamondDisplay
 	public static void Show(float fadeInTime = 0.2f)
 	{
 		if (display == null) {
-			GameObject made = (GameObject)Object.Instantiate(Resources.Load(PREFAB_PATH));
-			made.transform.SetParent(Singleton<HUD>.instance.transform, false);
-			display = made.GetComponent<DiamondUI>();
+			display = Singleton<PanelModel>.instance.CreatePanel<DiamondUI>(PREFAB_NAME);
 		}
 		GameObject displayObject = display.gameObject;
 		LeanTween.cancel(displayObject);

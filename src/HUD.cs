@@ -35,7 +35,7 @@ public class HUD : Singleton<HUD>
 		countryButton.onClick.AddListener(OpenCountryPanel);
 		supportButton.onClick.AddListener(() => OpenPanel("SupportPanel"));
 		helpButton.onClick.AddListener(() => OpenPanel("HelpPanel"));
-		rateGameButton.onClick.AddListener(() => OpenPanel("RateGamePanel").GetComponent<RateGamePanelScript>().InitRateGamePanel());
+		rateGameButton.onClick.AddListener(() => Singleton<PanelModel>.instance.CreatePanel<RateGamePanelScript>("RateGamePanel").InitRateGamePanel());
 		privacyButton.onClick.AddListener(() => OpenPanel("PrivacyPanel"));
 	}
 
@@ -49,12 +49,9 @@ public class HUD : Singleton<HUD>
 		moneyText.text = "$" + TeltaRel.ShowDoubleInShortString(money);
 	}
 
-	GameObject OpenPanel(string prefabName)
+	void OpenPanel(string prefabName)
 	{
-		GameObject panel = (GameObject)Instantiate(Resources.Load("Prefabs/" + prefabName));
-		panel.transform.SetParent(transform, false);
-		Singleton<PanelModel>.instance.ShowPanel(panel);
-		return panel;
+		Singleton<PanelModel>.instance.CreatePanel<PanelScript>(prefabName);
 	}
 
 	/// <summary>
@@ -67,7 +64,7 @@ public class HUD : Singleton<HUD>
 				Singleton<PanelModel>.instance.CreateAlertPanel("INTERNET_REQUIRED");
 				return;
 			}
-			OpenPanel("CountryPanel").GetComponent<CountryPanelScript>().InitPanelData(response.GetData(), GHTime.currentTimeUTC);
+			Singleton<PanelModel>.instance.CreatePanel<CountryPanelScript>("CountryPanel").InitPanelData(response.GetData(), GHTime.currentTimeUTC);
 		}, true);
 	}
 

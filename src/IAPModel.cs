@@ -25,7 +25,7 @@ public class IAPModel : Singleton<IAPModel>, ISavableGlobal
 	/// </summary>
 	public const int DIAMONDS_PER_TITLE = 5;
 
-	private const string FUNDING_PANEL_PREFAB = "Prefabs/FundingPanel";
+	private const string FUNDING_PANEL_PREFAB = "FundingPanel";
 	/// <summary>
 	/// The screen stays blocked while the store and the server work on a purchase, at most this
 	/// many seconds.
@@ -340,10 +340,7 @@ public class IAPModel : Singleton<IAPModel>, ISavableGlobal
 
 	void ShowFundingPanel(int diamondsNeeded)
 	{
-		GameObject panel = (GameObject)Instantiate(Resources.Load(FUNDING_PANEL_PREFAB));
-		panel.transform.SetParent(Singleton<HUD>.instance.transform, false);
-		Singleton<PanelModel>.instance.ShowPanel(panel);
-		panel.GetComponent<FundingPanel>().InitPanel(diamondsNeeded);
+		Singleton<PanelModel>.instance.CreatePanel<FundingPanel>(FUNDING_PANEL_PREFAB).InitPanel(diamondsNeeded);
 	}
 
 	/// <summary>

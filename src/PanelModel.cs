@@ -13,7 +13,7 @@ public class PanelModel : Singleton<PanelModel>
 	/// <summary>
 	/// Loads a panel prefab and puts a copy of it on the HUD, above every other panel.
 	/// </summary>
-	T CreatePanel<T>(string prefabName) where T : Component
+	public T CreatePanel<T>(string prefabName) where T : Component
 	{
 		GameObject panel = (GameObject)Instantiate(Resources.Load(PREFAB_FOLDER + prefabName));
 		panel.transform.SetParent(Singleton<HUD>.instance.transform, false);

@@ -14,7 +14,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 public class TechModel : Singleton<TechModel>, ISavableGlobal
 {
 	private const string INFO_DOC = "TechInfo";
-	private const string NEW_TECHNOLOGY_PANEL_PREFAB = "Prefabs/NewTechnologyPanel";
+	private const string NEW_TECHNOLOGY_PANEL_PREFAB = "NewTechnologyPanel";
 
 	/// <summary>
 	/// Cards in a booster pack.
@@ -356,10 +356,9 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 		if (newTechnologyPanel != null) {
 			return;
 		}
-		newTechnologyPanel = (GameObject)Instantiate(Resources.Load(NEW_TECHNOLOGY_PANEL_PREFAB));
-		newTechnologyPanel.transform.SetParent(Singleton<HUD>.instance.transform, false);
-		Singleton<PanelModel>.instance.ShowPanel(newTechnologyPanel);
-		newTechnologyPanel.GetComponent<PanelScript>().SetTitle("NEW_TECH_DISCOVERY");
+		PanelScript panel = Singleton<PanelModel>.instance.CreatePanel<PanelScript>(NEW_TECHNOLOGY_PANEL_PREFAB);
+		panel.SetTitle("NEW_TECH_DISCOVERY");
+		newTechnologyPanel = panel.gameObject;
 	}
 
 	/// <summary>
