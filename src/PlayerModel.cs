@@ -299,10 +299,6 @@ public class PlayerModel : Singleton<PlayerModel>, ISavableLocal
 	/// </summary>
 	public void ModifyBaseProfit(float amount)
 	{
-		if (amount <= 0f) {
-			Debug.LogError("Tap profit multiplier must be above 0: " + amount);
-			return;
-		}
 		baseProfitMultiplier *= amount;
 		RecalculateProfit(true);
 	}

@@ -1,4 +1,4 @@
-// The rules the jobs rest on, played in-process through the host: the tap cap, spending and the Max
+// The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, and a refused token.
 using System;
 using System.Collections.Generic;
@@ -37,6 +37,23 @@ namespace Tests
             }
             // maxTapsPerSec 20 allows 5 a quarter second; the check lets the count reach one more.
             Assert.Equal(6, AchievementModel.instance.statsTaps);
+        }
+
+        [Fact]
+        public void CriticalTapPaysTheCriticalAmount() {
+            StartGame();
+            PlayerModel player = PlayerModel.instance;
+            player.ModifyBaseProfit(1000f);
+            BonusModel.instance.ModifyBonus(BonusType.CritChance, 100);
+            double before = player.money, critical = player.GetCritialAmount();
+            Vector2 stage = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Engine.SetTouch(0, stage, TouchPhase.Began);
+            GameHost.Frame();
+            Engine.SetTouch(0, stage, TouchPhase.Ended);
+            GameHost.Frame();
+            Assert.Equal(1, AchievementModel.instance.statsAccuCritical);
+            // The businesses may pay a cycle in the same two frames: at most 1 + 6 + 30.
+            Assert.InRange(player.money - before, critical, critical + 37);
         }
 
         [Fact]
