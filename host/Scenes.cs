@@ -88,7 +88,8 @@ namespace Host
             GameObject stage = new GameObject("Stage");
 
             GameObject tapArea = Child(stage, "TapButton");
-            tapArea.transform.position = new Vector3(0f, 0.6f, 0f);
+            // In front of the money notes (z -0.2 to 0), so a tap on a note still reaches the tap area.
+            tapArea.transform.position = new Vector3(0f, 0.6f, -1f);
             BoxCollider tapCollider = tapArea.AddComponent<BoxCollider>();
             tapCollider.size = new Vector3(10.8f, 11f, 1f);
             player.tapButton = tapArea.AddComponent<TouchableButton>();

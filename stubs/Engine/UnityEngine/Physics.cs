@@ -48,7 +48,8 @@ namespace UnityEngine
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
-            RaycastHit[] hits = Cast(ray.origin, 0f, ray.direction, maxDistance, ~0);
+            // Unity's default mask: every layer but Ignore Raycast (2).
+            RaycastHit[] hits = Cast(ray.origin, 0f, ray.direction, maxDistance, ~(1 << 2));
             hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
             return hits.Length > 0;
         }
