@@ -22,7 +22,7 @@ namespace Host
             P("TextInputPanel", TextInputPanel);
             P("StatsPanel", StatsPanel);
             P("SkillsInfoPanel", SkillsInfoPanel);
-            P("SuperRewardPanel", () => Done(Panel<SuperRewardPanel>("SuperRewardPanel")));
+            P("SuperRewardPanel", () => Texts(Panel<SuperRewardPanel>("SuperRewardPanel"), "SUPER_REWARD_TITLE", "SUPER_REWARD_DESC"));
             P("RequestSupportPanel", RequestSupportPanel);
             P("TechCardHelpPanel", TechCardHelpPanel);
             P("PrestigePanel", () => Done(Panel<PrestigePanelScript>("PrestigePanel")));
@@ -66,8 +66,8 @@ namespace Host
             P("RateGamePanel", RateGamePanel);
             P("CountryPanel", CountryPanel);
             P("HelpPanel", HelpPanel);
-            P("SupportPanel", () => Done(Panel<SupportPanelScript>("SupportPanel")));
-            P("PrivacyPanel", () => Done(Panel<PrivacyPanelScript>("PrivacyPanel")));
+            P("SupportPanel", () => Texts(Panel<SupportPanelScript>("SupportPanel"), "SUPPORT_TITLE", "SUPPORT_DESC"));
+            P("PrivacyPanel", () => Texts(Panel<PrivacyPanelScript>("PrivacyPanel"), "PRIVACY_TITLE", "PRIVACY_DESC"));
 
             // List items and other parts the panels copy.
             P("StatsListItem", () => Done(Root<StatsPanelStatScript>("StatsListItem")));
@@ -621,6 +621,20 @@ namespace Host
         }
 
         static GameObject Done(Component root) { return Done(root.gameObject); }
+
+        /// <summary>A panel whose title and description are the prefab's own strings.</summary>
+        static GameObject Texts(PanelScript panel, string titleKey, string descriptionKey) {
+            GameObject root = Done(panel);
+            Localized(panel.title, titleKey);
+            Localized(panel.description, descriptionKey);
+            return root;
+        }
+
+        static void Localized(Text text, string key) {
+            LocalizedText localized = text.gameObject.AddComponent<LocalizedText>();
+            localized.targetText = text;
+            localized.stringID = key;
+        }
 
         static void Under(Component script, GameObject parent, params string[] fields) {
             foreach (string field in fields) Field(script, field, parent);
