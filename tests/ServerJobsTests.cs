@@ -226,5 +226,12 @@ namespace Tests
             Assert.Contains("WorldSwitchButtons/errorMessage: You need 999.99B more best net worth to expand.", run.Output);
             Assert.Equal("The e-mail or password is wrong.", run.Text("AlertPanel(Clone)/description"));
         }
+
+        [Fact]
+        public void WithTheServerStoppedARequestFailsAndTheGameSaysSo() {
+            GameRun run = GameRun.PlayWithServer("http://127.0.0.1:9", GameRun.NewFolder(),
+                "wait 1", "click dailyRewardsButton", "wait 1", "click collectButton", "wait 1", "screen", "quit");
+            Assert.Equal("An internet connection is required.", run.Text("Notification(Clone)/text"));
+        }
     }
 }
