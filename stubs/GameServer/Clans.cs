@@ -368,27 +368,25 @@ namespace GameServer
 
         static Dictionary<string, object> Promote(Call call)
         {
-            Clan clan = OwnClan(call.Player);
-            Player target = Target(call, clan);
-            if (call.Player.Role != ClanRole.Leader || target.Role != ClanRole.Member)
-            {
-                throw new ServerError(403, "only the leader promotes a member");
-            }
-            target.Role = ClanRole.CoLeader;
-            Post(call.State, clan, "Promote", target.ShownName, call.Player);
-            return new Dictionary<string, object> { ["role"] = target.Role.ToString() };
+            return ChangeRole(call, ClanRole.Member, ClanRole.CoLeader, "Promote", "only the leader promotes a member");
         }
 
         static Dictionary<string, object> Demote(Call call)
         {
+            return ChangeRole(call, ClanRole.CoLeader, ClanRole.Member, "Demote", "only the leader demotes a co-leader");
+        }
+
+        /// <summary>The leader moves a member of the role from to the role to, and the board tells of it.</summary>
+        static Dictionary<string, object> ChangeRole(Call call, ClanRole from, ClanRole to, string messageType, string refusal)
+        {
             Clan clan = OwnClan(call.Player);
             Player target = Target(call, clan);
-            if (call.Player.Role != ClanRole.Leader || target.Role != ClanRole.CoLeader)
+            if (call.Player.Role != ClanRole.Leader || target.Role != from)
             {
-                throw new ServerError(403, "only the leader demotes a co-leader");
+                throw new ServerError(403, refusal);
             }
-            target.Role = ClanRole.Member;
-            Post(call.State, clan, "Demote", target.ShownName, call.Player);
+            target.Role = to;
+            Post(call.State, clan, messageType, target.ShownName, call.Player);
             return new Dictionary<string, object> { ["role"] = target.Role.ToString() };
         }
 
