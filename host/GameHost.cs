@@ -42,10 +42,12 @@ namespace Host
             if (words.Length == 0) return true;
             switch (words[0]) {
                 case "tap":
+                    GameObject target = words.Length == 2 ? FindActive(words[1]) : null;
                     Vector2 point = words.Length >= 3
                         ? new Vector2(Number(words[1]), Number(words[2]))
-                        : new Vector2(Screen.width / 2f, Screen.height / 2f);
-                    Tap(point);
+                        : target != null ? ScreenPoint(target) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+                    if (words.Length == 2 && target == null) output.WriteLine("no active object named " + words[1]);
+                    else Tap(point);
                     break;
                 case "click":
                     Click(words[1], output);
@@ -143,16 +145,25 @@ namespace Host
             return string.Join("/", names);
         }
 
-        /// <summary>Each active text as `path: text`, then the active buttons' names.</summary>
+        /// <summary>Where an object of the stage stands on the screen.</summary>
+        static Vector2 ScreenPoint(GameObject go) { return Singleton<MainCamera>.instance.camera.WorldToScreenPoint(go.transform.position); }
+
+        /// <summary>
+        /// Each active text as `path: text`, then the active touchable objects of the stage with their screen
+        /// points, then the active buttons' names.
+        /// </summary>
         public static string ScreenText() {
             StringBuilder sb = new StringBuilder();
-            List<string> buttons = new List<string>();
+            List<string> buttons = new List<string>(), touchables = new List<string>();
             foreach (GameObject go in Engine.LiveObjects()) {
                 if (!go.activeInHierarchy) continue;
                 foreach (string text in Texts(go)) sb.Append(PathOf(go)).Append(": ").AppendLine(text.Replace("\n", "\\n"));
                 Button button = go.GetComponent<Button>();
                 if (button != null && button.isActiveAndEnabled) buttons.Add(go.name);
+                TouchableObject touchable = go.GetComponent<TouchableObject>();
+                if (touchable != null && touchable.isActiveAndEnabled) touchables.Add(go.name + " " + ScreenPoint(go).x.ToString("0") + " " + ScreenPoint(go).y.ToString("0"));
             }
+            sb.Append("touchables: ").AppendLine(string.Join(", ", touchables));
             sb.Append("buttons: ").AppendLine(string.Join(", ", buttons));
             return sb.ToString();
         }

@@ -89,6 +89,12 @@ namespace Host
             P("GoldChunk", () => GoldChunk("GoldChunk"));
             P("SmallGoldChunk", () => GoldChunk("SmallGoldChunk"));
             P("GoldCollectPS", GoldCollectPS);
+            P("FairyChest", () => Done(new GameObject("FairyChest").AddComponent<FairyChest>()));
+            P("SkillCooldownRing", () => {
+                CircleSkillFiller ring = Root<CircleSkillFiller>("SkillCooldownRing");
+                Field(ring, "blockerSemiCircle").SetActive(false);
+                return Done(ring);
+            });
         }
 
         static void P(string name, Func<GameObject> builder) { Engine.RegisterPrefab("Prefabs/" + name, builder); }

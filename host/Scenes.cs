@@ -204,6 +204,9 @@ namespace Host
             carScript.Car = Child(car, "CarObject");
             carScript.CarBody = Child(carScript.Car, "CarBody");
             carScript.CarBody.AddComponent<tk2dSprite>();
+            GameObject rocketBoy = Child(scenery, "RocketBoy");
+            rocketBoy.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+            S<FairyController>().rocketBoy = rocketBoy.AddComponent<TouchableButton>();
             WorldCustomizerScript customizer = Child(scenery, "WorldCustomizer").AddComponent<WorldCustomizerScript>();
             customizer.SkyOverlay = Child(scenery, "SkyOverlay");
             customizer.SkyOverlay.AddComponent<tk2dSprite>();
@@ -262,7 +265,16 @@ namespace Host
             Movable(hud, "InactiveMoneyDisplay").AddComponent<InactiveMoneyDisplay>();
             UI(hud, "ScreenBlocker").AddComponent<ScreenBlocker>();
             UI(hud, "FatCat").AddComponent<FatCatController>();
-            UI(hud, "FairyChest").AddComponent<FairyChest>();
+            GameObject skills = UI(hud, "SkillButtons");
+            foreach (SkillID skillID in new[] { SkillID.BusinessDuration, SkillID.BurstCash, SkillID.AutoTap, SkillID.SuperTap, SkillID.CritChance }) {
+                GameObject go = UI(skills, skillID.ToString());
+                SkillButton skill = go.AddComponent<SkillButton>();
+                skill.skillID = skillID;
+                skill.button = go.AddComponent<Button>();
+                Label(go, "nameText", "SKILL_NAME_" + skillID);
+                skill.statusText = Label(go, "statusText", "").GetComponent<LocalizedText>();
+                skill.cooldownRingPrefab = Prefab("Prefabs/SkillCooldownRing").GetComponent<CircleSkillFiller>();
+            }
             BuildLanguagePanel(hud);
         }
 

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The rocket boy's gifts. When his chest opens (FairyChest), ActivateRandomFairy draws one bonus
+/// The rocket boy and his gifts. Once the game has loaded, every ServerVarsModel.fairyInterval
+/// seconds he crosses the sky at GHConst.FAIRY_Z; a tap on him drops his chest (FairyChest) where
+/// he is. When it opens, ActivateRandomFairy draws one bonus
 /// from the info doc FairyInfo (columns SkillID, Chance, Video) and starts it: each bonus is a
 /// rocket skill of SkillModel, at the level of its main skill. Rows are drawn by weight: a row's
 /// chance is its Chance over the sum of the Chances of the rows that can be given right now.
@@ -10,6 +12,65 @@ using UnityEngine;
 public class FairyController : Singleton<FairyController>
 {
 	private const string INFO_DOC_NAME = "FairyInfo";
+
+	public TouchableButton rocketBoy;
+	private float flySpeed = 2f;
+	private float flyHeight = 3.26f;
+	// He starts just off one side of the stage and is gone past the other.
+	private float flyHalfWidth = 6f;
+	private bool facingRight;
+
+	void Awake()
+	{
+		Singleton<GameController>.instance.GameLoadedDelegate += GameLoadedHandler;
+		rocketBoy.OnClick += RocketBoyClickedHandler;
+		rocketBoy.gameObject.SetActive(false);
+	}
+
+	void OnDestroy()
+	{
+		Singleton<GameController>.instance.GameLoadedDelegate -= GameLoadedHandler;
+	}
+
+	private void GameLoadedHandler(bool isNewGame, bool isNewWorld)
+	{
+		CancelInvoke("ShowRocketBoy");
+		InvokeRepeating("ShowRocketBoy", ServerVarsModel.fairyInterval, ServerVarsModel.fairyInterval);
+	}
+
+	private void ShowRocketBoy()
+	{
+		if (rocketBoy.gameObject.activeSelf)
+		{
+			return;
+		}
+		// He comes from the left and the right by turns.
+		facingRight = !facingRight;
+		rocketBoy.transform.position = new Vector3(facingRight ? -flyHalfWidth : flyHalfWidth, flyHeight, GHConst.FAIRY_Z);
+		rocketBoy.gameObject.SetActive(true);
+		Singleton<AnalyticsModel>.instance.LogFairyShown();
+	}
+
+	void Update()
+	{
+		if (!rocketBoy.gameObject.activeSelf)
+		{
+			return;
+		}
+		rocketBoy.transform.position += (facingRight ? Vector3.right : Vector3.left) * flySpeed * Time.deltaTime;
+		if (Mathf.Abs(rocketBoy.transform.position.x) > flyHalfWidth)
+		{
+			rocketBoy.gameObject.SetActive(false);
+		}
+	}
+
+	private void RocketBoyClickedHandler(int touchIndex, TouchType touchType, Vector3 position)
+	{
+		Singleton<AnalyticsModel>.instance.LogFairyClicked();
+		rocketBoy.gameObject.SetActive(false);
+		GameObject chest = (GameObject)Instantiate(Resources.Load(GHConst.PATH_PREFAB + "FairyChest"), rocketBoy.transform.position, Quaternion.identity);
+		chest.GetComponent<FairyChest>().DropChest(facingRight);
+	}
 
 	public void ActivateRandomFairy()
 	{

@@ -18,6 +18,7 @@ public static class ServerVarsModel
     public static double makeItRainDefaultAmount = 1000d;
     public static double makeItRainFairyDefaultAmount = 100d;
     public static double investmentGameCostInSeonds = 600d;
+    public static float fairyInterval = 60f;
 
     // prestige and worlds
     public static double prestigeReq = 1e9;
@@ -88,6 +89,7 @@ public static class ServerVarsModel
         ReadDouble(infoDoc, rowByKey, "makeItRainDefaultAmount", ref makeItRainDefaultAmount);
         ReadDouble(infoDoc, rowByKey, "makeItRainFairyDefaultAmount", ref makeItRainFairyDefaultAmount);
         ReadDouble(infoDoc, rowByKey, "investmentGameCostInSeonds", ref investmentGameCostInSeonds);
+        ReadFloat(infoDoc, rowByKey, "fairyInterval", ref fairyInterval);
 
         ReadDouble(infoDoc, rowByKey, "prestigeReq", ref prestigeReq);
         ReadInt(infoDoc, rowByKey, "prestigeDiamondCost", ref prestigeDiamondCost);

@@ -96,6 +96,29 @@ namespace Tests
         }
 
         [Fact]
+        public void SkillButtonUsesTheSkillThenCoolsDownUntilTheResetPerk() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), Then(RainMoney, "click Unlockable2/buyButton", "click yesButton",
+                "click SkillButtons/BusinessDuration", "wait 1", "screen", "wait 31", "click SkillButtons/BusinessDuration", "screen",
+                "click TwitterLike/buyButton", "wait 3", "click ResetSkillCooldown/buyButton", "click yesButton", "wait 1", "screen", "quit"));
+            string[] screens = run.Output.Split(new[] { "buttons: " }, StringSplitOptions.None);
+            Assert.Contains("BusinessDuration/statusText: Running", screens[0]);
+            Assert.Contains("CurrentPPS/currentPPSText: 16 / sec", screens[0]);
+            Assert.Contains("BusinessDuration/statusText: Cooling down", screens[1]);
+            Assert.Contains("CurrentPPS/currentPPSText: 8 / sec", screens[1]);
+            Assert.Single(Regex.Matches(run.Output, "Business Rush activated!"));
+            Assert.Equal("Ready", run.Text("BusinessDuration/statusText"));
+            Assert.Equal("9", run.Text("DiamondUI/diamondCountText"));
+        }
+
+        [Fact]
+        public void RocketBoyTappedDropsAChestWhoseBonusCountsARocketCaught() {
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 61", "screen", "tap RocketBoy", "wait 3", "click statsButton", "screen", "quit");
+            Assert.Matches("touchables: TapButton [0-9 ]+, RocketBoy", run.Output);
+            Assert.Contains("Make It Rain (Rocket) activated!", run.Output);
+            Assert.Equal("1", run.Stat("Rockets Caught:"));
+        }
+
+        [Fact]
         public void DoubleProfitPerkDoublesProfitForFourHours() {
             string folder = GameRun.NewFolder();
             GameRun run = GameRun.Play(folder, "wait 15", "click PerksButton", "click FacebookLike/buyButton", "click TwitterLike/buyButton",
