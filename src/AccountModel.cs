@@ -203,19 +203,21 @@ public class AccountModel : Singleton<AccountModel>, ISavableGlobal
 
 	/// <summary>
 	/// Logs in to an e-mail account made on another device: this device becomes that player and
-	/// takes the server's progress.
+	/// takes the server's progress and name. With no reply from the server, a connection is needed.
 	/// </summary>
 	public void ImportProgressUsingEmail(Action success, Action fail)
 	{
 		ShowLoginPanel("IMPORT_EMAIL", (PanelScript loginPanel, string loginEmail, string password) => {
 			ServerAPI.AccountLogin(loginEmail, password, (ServerResponse response) => {
 				if (!response.IsSuccess) {
-					Singleton<PanelModel>.instance.CreateAlertPanel("LOGIN_FAILED", "ERROR");
+					Singleton<PanelModel>.instance.CreateAlertPanel(response.ErrorCode == "Unknown" ? "INTERNET_REQUIRED" : "LOGIN_FAILED", "ERROR");
 					if (fail != null) fail();
 					return;
 				}
 				SetIdentity(response);
 				email = loginEmail;
+				displayName = response.GetString("name");
+				if (DisplayNameChangedDelegate != null) DisplayNameChangedDelegate();
 				SetAccountStatus(AccountStatus.Verified);
 				loginPanel.DestroyPanel();
 				SyncPlayer(true);

@@ -322,6 +322,8 @@ public class PlayerModel : Singleton<PlayerModel>, ISavableLocal
 		saveDict.Add("level", level);
 		saveDict.Add("isTransformed", (bool)isTransformed);
 		saveDict.Add("baseProfitMultiplier", baseProfitMultiplier);
+		// Only the TapCost unlockables bought in this world set this bonus, and BonusModel is not saved.
+		saveDict.Add("tapCostBonus", Singleton<BonusModel>.instance.GetBonus(BonusType.TapCost));
 		return saveDict;
 	}
 
@@ -337,6 +339,7 @@ public class PlayerModel : Singleton<PlayerModel>, ISavableLocal
 		isTransformed = saveDict.GetValueOrDefault("isTransformed", false);
 		double multiplier = saveDict.GetValueOrDefault("baseProfitMultiplier", 1d);
 		baseProfitMultiplier = multiplier > 0d ? multiplier : 1d;
+		Singleton<BonusModel>.instance.ModifyBonus(BonusType.TapCost, saveDict.GetValueOrDefault("tapCostBonus", 1d));
 		RecalculateProfit(false);
 	}
 }

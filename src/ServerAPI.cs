@@ -149,14 +149,23 @@ public static class ServerAPI
 	}
 	
 	/// <summary>
-	/// prestigeWithoutReset comes back as the Sender, so a failed prestige can refund the diamonds
-	/// it cost.
+	/// Carries the progress the server checks, as the sync sends it. prestigeWithoutReset comes back
+	/// as the Sender, so a failed prestige can refund the diamonds it cost.
 	/// </summary>
 	public static void Prestige(bool prestigeWithoutReset, RequestFinishedDelegate callback)
 	{
 		ServerRequest request = new ServerRequest("/prestige");
 		request.AddData("prestige_without_reset", prestigeWithoutReset);
+		request.AddData("net_worth", (double)Singleton<PlayerModel>.instance.netWorth);
+		request.AddData("max_net_worth", (double)Singleton<AchievementModel>.instance.statsMaxNetworth);
+		request.AddData("current_world", (int)Singleton<GameModel>.instance.currentWorld);
 		request.Send(callback, prestigeWithoutReset);
+	}
+	
+	public static void MarketplaceInfo(RequestFinishedDelegate callback)
+	{
+		ServerRequest request = new ServerRequest("/marketplace/info", HTTPMethods.Get);
+		request.Send(callback);
 	}
 	
 	public static void Expand(int worldIndex, RequestFinishedDelegate callback)

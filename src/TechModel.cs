@@ -325,18 +325,6 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 		return ids;
 	}
 
-	List<int> GetGoldenCardIDs()
-	{
-		List<int> ids = new List<int>();
-		foreach (TechInfo info in allTechInfos.Values) {
-			if (info.isGolden) {
-				ids.Add(info.techID);
-			}
-		}
-		ids.Sort();
-		return ids;
-	}
-
 	/// <summary>
 	/// The server's card count differs from this one: the player's cards are sent to the server
 	/// with the rest of the player.
@@ -436,61 +424,39 @@ public class TechModel : Singleton<TechModel>, ISavableGlobal
 	#region Marketplace
 
 	/// <summary>
-	/// The deals of the current UTC day: the same three cards for every player, drawn with the
-	/// day as the seed. The panel hears back at once.
+	/// Asks the server for the marketplace: the day's three deals and their expiry, and the new card
+	/// on sale with its dates. The panel hears back with success or failure.
 	/// </summary>
 	public void RefreshMarketPlaceInfo(MarketplacePanelScript panel)
 	{
-		MarketPlaceInfo info = CreateMarketPlaceInfo(DateTime.UtcNow);
-		if (info == null) {
-			if (panel != null) {
+		ServerAPI.MarketplaceInfo((ServerResponse response) => {
+			if (response.IsSuccess) {
+				List<int> cards = response.GetIntList("daily_cards");
+				MarketPlaceInfo info = new MarketPlaceInfo();
+				info.cardID1 = cards[0];
+				info.cardID2 = cards[1];
+				info.cardID3 = cards[2];
+				info.cardCost1 = GetCardCost(cards[0]);
+				info.cardCost2 = GetCardCost(cards[1]);
+				info.cardCost3 = GetCardCost(cards[2]);
+				info.expiryDate = response.GetDateTime("expires_at");
+				if (response.ContainsKey("new_card_id")) {
+					info.newCardID = response.GetInt("new_card_id");
+					info.newCardCost = GetCardCost(info.newCardID);
+					info.newCardExpiryDate = response.GetDateTime("new_card_expires_at");
+					info.newCardNextPromoDate = response.GetDateTime("new_card_next_promo_at");
+				}
+				currentMarketPlaceInfo = info;
+			}
+			if (panel == null) {
+				return;
+			}
+			if (response.IsSuccess) {
+				panel.ServerSyncSuccessful();
+			} else {
 				panel.ServerSyncFailed();
 			}
-			return;
-		}
-		currentMarketPlaceInfo = info;
-		if (panel != null) {
-			panel.ServerSyncSuccessful();
-		}
-	}
-
-	MarketPlaceInfo CreateMarketPlaceInfo(DateTime now)
-	{
-		List<int> pool = GetRegularCardIDs();
-		if (pool.Count < 3) {
-			return null;
-		}
-		DateTime day = now.Date;
-		int dayNumber = (int)(day - DateTime.UnixEpoch).TotalDays;
-		System.Random random = new System.Random(dayNumber);
-		// The first three of a shuffle: three different cards.
-		for (int i = 0; i < 3; i++) {
-			int j = random.Next(i, pool.Count);
-			int swap = pool[i];
-			pool[i] = pool[j];
-			pool[j] = swap;
-		}
-
-		MarketPlaceInfo info = new MarketPlaceInfo();
-		info.cardID1 = pool[0];
-		info.cardID2 = pool[1];
-		info.cardID3 = pool[2];
-		info.cardCost1 = GetCardCost(pool[0]);
-		info.cardCost2 = GetCardCost(pool[1]);
-		info.cardCost3 = GetCardCost(pool[2]);
-		info.expiryDate = DateTime.SpecifyKind(day.AddDays(1), DateTimeKind.Utc);
-
-		// The promotion offers a golden card a week, from Sunday to Sunday.
-		List<int> goldenCards = GetGoldenCardIDs();
-		if (ServerVarsModel.isNewCardPromoOn && goldenCards.Count > 0) {
-			DateTime weekStart = day.AddDays(-(int)day.DayOfWeek);
-			int weekNumber = (int)((weekStart - DateTime.UnixEpoch).TotalDays / 7);
-			info.newCardID = goldenCards[weekNumber % goldenCards.Count];
-			info.newCardCost = GetCardCost(info.newCardID);
-			info.newCardExpiryDate = DateTime.SpecifyKind(weekStart.AddDays(7), DateTimeKind.Utc);
-			info.newCardNextPromoDate = info.newCardExpiryDate;
-		}
-		return info;
+		});
 	}
 
 	int GetCardCost(int techID)

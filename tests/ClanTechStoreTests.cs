@@ -4,14 +4,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Tests
 {
+    [Collection("Engine")]
     public class ClanTechStoreTests : IClassFixture<ServerFixture>
     {
         readonly ServerFixture server;
@@ -19,20 +19,6 @@ namespace Tests
         public ClanTechStoreTests(ServerFixture server) { this.server = server; }
 
         GameRun Play(string folder, params string[] commands) { return GameRun.PlayWithServer(server.Url, folder, commands); }
-
-        /// <summary>Sets values in a save's saveString ("key", "value", ...) and hashes it again as the game does.</summary>
-        static void EditSave(string folder, string file, params string[] keysAndValues) {
-            CryptoController crypto = new GameObject("crypto").AddComponent<CryptoController>();
-            string path = Path.Combine(folder, file);
-            JObject save = JObject.Parse(crypto.DecryptFromBytes(File.ReadAllBytes(path)));
-            string text = (string)save["saveString"];
-            for (int i = 0; i < keysAndValues.Length; i += 2) {
-                text = Regex.Replace(text, "(\"" + keysAndValues[i] + "\":\\{[^{}]*\"\\$content\":)[^,}]*", "${1}" + keysAndValues[i + 1]);
-            }
-            save["saveString"] = text;
-            save["playerData"] = CodeStage.AntiCheat.ObscuredTypes.ObscuredString.EncryptDecrypt(CryptoController.HashSHA256(text));
-            File.WriteAllBytes(path, crypto.EncryptToBytes(save.ToString()));
-        }
 
         /// <summary>Every value shown for an object whose path ends with pathEnd, in the order shown.</summary>
         static string[] All(GameRun run, string pathEnd) {
@@ -42,8 +28,8 @@ namespace Tests
         /// <summary>A player who reached netWorth with extra diamonds and then prestiged; the run goes on with then.</summary>
         GameRun Prestige(string folder, string netWorth, int diamonds, params string[] then) {
             Play(folder, "wait 1", "quit");
-            EditSave(folder, "World1.adat", "money", netWorth, "netWorth", netWorth);
-            EditSave(folder, "global.adat", "diamondsReceived", diamonds.ToString());
+            GameRun.EditSave(folder, "World1.adat", "money", netWorth, "netWorth", netWorth);
+            GameRun.EditSave(folder, "global.adat", "diamondsReceived", diamonds.ToString());
             return Play(folder, new[] { "wait 5", "click prestigeButton", "wait 3", "click PrestigePanel(Clone)/prestigeButton", "wait 1",
                 "click PrestigeConfirmationPanel(Clone)/yesButton", "wait 15" }.Concat(then).Append("quit").ToArray());
         }
@@ -149,7 +135,7 @@ namespace Tests
             string folder = GameRun.NewFolder();
             string rumor = Play(folder, "wait 5", "click investmentGameButton", "wait 2", "screen", "quit").Text("rumorContentText");
             int business = Enumerable.Range(1, 10).First(i => LocalizationModel.GetLocalizedString("RUMOR" + i) == rumor);
-            EditSave(folder, "World1.adat", "money", "1e5");
+            GameRun.EditSave(folder, "World1.adat", "money", "1e5");
             GameRun played = Play(folder, "wait 5", "click investmentGameButton", "wait 2", "click investmentButton" + (business - 1) % 5, "wait 1",
                 "click investButton", "wait 5", "click investButton", "wait 2", "click Chest1/prizeButton", "click Chest3/prizeButton", "wait 1", "screen",
                 "click doneButton", "wait 1", "screen", "quit");
@@ -170,7 +156,7 @@ namespace Tests
         public void MarketplaceSellsDailyDealsAndBoostersForDiamonds() {
             string rich = GameRun.NewFolder();
             Play(rich, "wait 1", "quit");
-            EditSave(rich, "global.adat", "diamondsReceived", "200");
+            GameRun.EditSave(rich, "global.adat", "diamondsReceived", "200");
             GameRun bought = Play(rich, "wait 5", "click marketplaceButton", "wait 1", "screen", "click card1/buyButton", "click ConfirmationPanel(Clone)/yesButton", "wait 1",
                 "screen", "click boosterButton", "click ConfirmationPanel(Clone)/yesButton", "wait 1", "screen", "quit");
             int[] diamonds = All(bought, "DiamondUI/diamondCountText").Select(int.Parse).Distinct().ToArray();
@@ -194,6 +180,10 @@ namespace Tests
             string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), folder = Directory.GetCurrentDirectory();
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
             Directory.SetCurrentDirectory(GameRun.NewFolder());
+            // A new run of the app: the store that an earlier in-process game left in IAPController's statics is gone.
+            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" }) {
+                typeof(IAPController).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
             try {
                 Host.GameHost host = new Host.GameHost();
                 host.Start();
@@ -220,7 +210,7 @@ namespace Tests
             GameRun broke = CreateClan(poor, "Taken21");
             Assert.Equal("Not enough diamonds", broke.Text("FundingPanel(Clone)/title"));
             CreateClan(other, "Taken22");
-            EditSave(poor, "global.adat", "diamondsReceived", "300");
+            GameRun.EditSave(poor, "global.adat", "diamondsReceived", "300");
             GameRun taken = CreateClan(poor, "Taken22");
             Assert.Contains("That clan name is already taken.", All(taken, "AlertPanel(Clone)/description"));
             Assert.Equal("345", taken.Text("DiamondUI/diamondCountText"));

@@ -4,6 +4,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Newtonsoft.Json.Linq;
 
 namespace Tests
 {
@@ -39,6 +42,30 @@ namespace Tests
         }
 
         public static string NewFolder() { return Directory.CreateTempSubdirectory("game").FullName; }
+
+        /// <summary>The save's cipher, used outside the engine (a component on no object), so tests need not share it.</summary>
+        static readonly CryptoController Crypto = new CryptoController();
+
+        /// <summary>The saveString of a save file in folder.</summary>
+        public static string SaveString(string folder, string file) {
+            return (string)JObject.Parse(Crypto.DecryptFromBytes(File.ReadAllBytes(Path.Combine(folder, file))))["saveString"];
+        }
+
+        /// <summary>
+        /// Sets saved values ("key", "value", ...; a string value in its quotes) and hashes the save again as
+        /// SaveFile.PrepareForSave does: stands for time gone by, or for play before.
+        /// </summary>
+        public static void EditSave(string folder, string file, params string[] keysAndValues) {
+            string path = Path.Combine(folder, file);
+            JObject save = JObject.Parse(Crypto.DecryptFromBytes(File.ReadAllBytes(path)));
+            string text = (string)save["saveString"];
+            for (int i = 0; i < keysAndValues.Length; i += 2) {
+                text = Regex.Replace(text, "(\"" + keysAndValues[i] + "\":\\{[^{}]*\"\\$content\":)(\"[^\"]*\"|[^,}]*)", "${1}" + keysAndValues[i + 1]);
+            }
+            save["saveString"] = text;
+            save["playerData"] = ObscuredString.EncryptDecrypt(CryptoController.HashSHA256(text));
+            File.WriteAllBytes(path, Crypto.EncryptToBytes(save.ToString()));
+        }
 
         /// <summary>Starts the game in folder, types the commands one a line, and waits for it to end.</summary>
         public static GameRun Play(string folder, params string[] commands) { return PlayWithServer(null, folder, commands); }

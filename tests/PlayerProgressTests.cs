@@ -1,12 +1,8 @@
 // Offline earnings, the stats, unlockables, skills, diamond and social-media perks, achievements,
 // net-worth titles and the Fat Cat, played through the host.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -20,25 +16,11 @@ namespace Tests
 
         static string Utc(DateTime time) { return "\"" + time.ToString("o") + "\""; }
 
-        /// <summary>
-        /// Sets a saved value, hashed again as SaveFile.PrepareForSave does: stands for time gone by,
-        /// or for play before.
-        /// </summary>
-        static void EditSave(string folder, string file, string key, string value) {
-            CryptoController crypto = new GameObject("crypto").AddComponent<CryptoController>();
-            string path = Path.Combine(folder, file);
-            JObject save = JObject.Parse(crypto.DecryptFromBytes(File.ReadAllBytes(path)));
-            string saveString = Regex.Replace((string)save["saveString"], "(\"" + key + "\":\\{[^}]*\"\\$content\":)(\"[^\"]*\"|[^,}]*)", "${1}" + value);
-            save["saveString"] = saveString;
-            save["playerData"] = ObscuredString.EncryptDecrypt(CryptoController.HashSHA256(saveString));
-            File.WriteAllBytes(path, crypto.EncryptToBytes(save.ToString()));
-        }
-
         [Fact]
         public void AutoCollectingBusinessPaysTheTimeAwayOnTheNextStart() {
             string folder = GameRun.NewFolder();
             GameRun.Play(folder, "wait 135", "click Unlockable1/buyButton", "quit");
-            EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-1)));
+            GameRun.EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-1)));
             GameRun run = GameRun.Play(folder, "wait 2", "click InactiveMoneyDisplay/closeButton", "screen", "quit");
             Assert.Matches(@"^\$3\.6[01]K$", run.Text("InactiveMoneyDisplay/text"));
             Assert.Equal("Businesses with auto collect keep earning while you are away.", run.Text("AlertPanel(Clone)/description"));
@@ -48,10 +30,10 @@ namespace Tests
         public void TimeAwayWithoutAutoCollectOrUnderTwoMinutesOfProfitShowsNothing() {
             string folder = GameRun.NewFolder();
             GameRun.Play(folder, "wait 1", "quit");
-            EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-1)));
+            GameRun.EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-1)));
             GameRun run = GameRun.Play(folder, "wait 2", "screen", "wait 133", "click Unlockable1/buyButton", "quit");
             Assert.Null(run.Text("InactiveMoneyDisplay/text"));
-            EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddSeconds(-100)));
+            GameRun.EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddSeconds(-100)));
             run = GameRun.Play(folder, "wait 2", "screen", "quit");
             Assert.Null(run.Text("InactiveMoneyDisplay/text"));
         }
@@ -60,7 +42,7 @@ namespace Tests
         public void StatsCountPlayOverSessions() {
             string folder = GameRun.NewFolder();
             GameRun.Play(folder, "wait 70", "tap", "tap", "quit");
-            EditSave(folder, "global.adat", "installTimeUTC", Utc(DateTime.UtcNow.AddDays(-3).AddHours(-1)));
+            GameRun.EditSave(folder, "global.adat", "installTimeUTC", Utc(DateTime.UtcNow.AddDays(-3).AddHours(-1)));
             GameRun run = GameRun.Play(folder, "wait 60", "click statsButton", "screen", "quit");
             Assert.Equal("2 minutes", run.Stat("Time Played:"));
             Assert.Equal("2", run.Stat("Total Taps:"));
@@ -81,10 +63,22 @@ namespace Tests
             string folder = GameRun.NewFolder();
             GameRun run = GameRun.Play(folder, "wait 1", "click BuyAllUnlockablesButton/buyButton", "quit");
             Assert.Contains("no active button named BuyAllUnlockablesButton/buyButton", run.Output);
-            EditSave(folder, "global.adat", "prestigeBonusSave0", "10.0");
+            GameRun.EditSave(folder, "global.adat", "prestigeBonusSave0", "10.0");
             run = GameRun.Play(folder, Then(RainMoney, "click BuyAllUnlockablesButton/buyButton", "screen", "quit"));
             Assert.Contains("Notification(Clone)/text: Purchased 4 new unlockables", run.Output);
             Assert.Equal("(4/51)", run.Text("UnlockablesCount/unlocakblesCountText"));
+        }
+
+        [Fact]
+        public void CheaperTapUpgradesStayCheaperAfterARestart() {
+            string folder = GameRun.NewFolder();
+            GameRun.Play(folder, "wait 1", "quit");
+            GameRun.EditSave(folder, "World1.adat", "money", "4.5e6", "netWorth", "4.5e6");
+            GameRun.EditSave(folder, "global.adat", "prestigeBonusSave0", "10.0");
+            GameRun bought = GameRun.Play(folder, "wait 1", "click BuyAllUnlockablesButton/buyButton", "wait 1", "screen", "quit");
+            Assert.Contains("Notification(Clone)/text: Purchased 12 new unlockables", bought.Output);
+            Assert.Equal("$4", bought.Text("PlayerListItem/costText"));
+            Assert.Equal("$4", GameRun.Play(folder, "wait 1", "screen", "quit").Text("PlayerListItem/costText"));
         }
 
         [Fact]
@@ -128,7 +122,7 @@ namespace Tests
             Assert.Equal("16 / sec", run.Text("CurrentPPS/currentPPSText"));
             Assert.Equal("200%", run.Stat("Double Profit Bonus:"));
             Assert.StartsWith("03:59:5", run.Text("DoubleProfitDiamond/activatedTimerText"));
-            EditSave(folder, "global.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-5)));
+            GameRun.EditSave(folder, "global.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-5)));
             run = GameRun.Play(folder, "wait 2", "screen", "quit");
             Assert.Equal("8 / sec", run.Text("CurrentPPS/currentPPSText"));
         }

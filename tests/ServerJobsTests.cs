@@ -4,15 +4,11 @@
 // save (the net worth earned), which the game then syncs to the server as it would have.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using CodeStage.AntiCheat.ObscuredTypes;
 using GameServer;
-using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -23,28 +19,18 @@ namespace Tests
         const string Sync = "wait 60";
         const string OpenPrestige = "click PlayerListItem/prestigeButton";
         const string ConfirmPanel = "PrestigeConfirmationPanel(Clone)/";
-        static readonly CryptoController Crypto = new GameObject("crypto").AddComponent<CryptoController>();
         readonly ServerFixture server;
 
         public ServerJobsTests(ServerFixture server) { this.server = server; }
 
         GameRun Play(string folder, params string[] commands) { return GameRun.PlayWithServer(server.Url, folder, commands); }
 
-        static string SaveString(string folder, string file) {
-            return (string)JObject.Parse(Crypto.DecryptFromBytes(File.ReadAllBytes(Path.Combine(folder, file))))["saveString"];
-        }
-
-        /// <summary>A player who played once, then earned netWorth: the World1 save edited and re-hashed as the game does.</summary>
+        /// <summary>A player who played once, then earned netWorth (money and net worth in the World1 save).</summary>
         string PlayerWithNetWorth(double netWorth, string url = null) {
             string folder = GameRun.NewFolder();
             GameRun.PlayWithServer(url ?? server.Url, folder, Sync, "quit");
-            string path = Path.Combine(folder, "World1.adat");
-            JObject save = JObject.Parse(Crypto.DecryptFromBytes(File.ReadAllBytes(path)));
-            string saveString = Regex.Replace((string)save["saveString"], "(\"(money|netWorth)\":\\{\"\\$type\":\"System.Double\",\"\\$content\":)[^}]+",
-                "${1}" + netWorth.ToString("R", CultureInfo.InvariantCulture));
-            save["saveString"] = saveString;
-            save["playerData"] = ObscuredString.EncryptDecrypt(CryptoController.HashSHA256(saveString));
-            File.WriteAllBytes(path, Crypto.EncryptToBytes(save.ToString()));
+            string value = netWorth.ToString("R", CultureInfo.InvariantCulture);
+            GameRun.EditSave(folder, "World1.adat", "money", value, "netWorth", value);
             return folder;
         }
 
@@ -78,7 +64,7 @@ namespace Tests
             GameRun run = Play(folder, Then(Prestige("yesButton"), "click SuperRewardPanel(Clone)/yesButton", "screen", "click clothingButton", "quit"));
             Assert.Equal("You reached the highest prestige! Try a new outfit.", run.Text("AlertPanel(Clone)/description"));
             Assert.Contains("clothingButton", run.Output);
-            Assert.Contains("\"currentCustomization\":{\"$type\":\"System.Int32\",\"$content\":2}", SaveString(folder, "global.adat"));
+            Assert.Contains("\"currentCustomization\":{\"$type\":\"System.Int32\",\"$content\":2}", GameRun.SaveString(folder, "global.adat"));
         }
 
         [Fact]
@@ -118,16 +104,6 @@ namespace Tests
                 await app.StopAsync();
                 await app.DisposeAsync();
             }
-        }
-
-        [Fact]
-        public void CountryPanelShowsTheCountrysStandingAndOwnArmy() {
-            string folder = PlayerWithNetWorth(2e9);
-            GameRun run = Play(folder, Then(Prestige("yesButton"), "click countryButton", Sync, "screen", "quit"));
-            Assert.Equal("Unknown", run.Text("CountryPanel(Clone)/countryText"));
-            Assert.Equal("#1", run.Text("CountryPanel(Clone)/rankText"));
-            Assert.Equal("930", run.Text("CountryPanel(Clone)/armySentText"));
-            Assert.Equal("Your country bonus: 0%", run.Text("CountryPanel(Clone)/countryBonusText"));
         }
 
         [Fact]
@@ -177,10 +153,11 @@ namespace Tests
             Assert.Equal("Tester", verified.Text("PlayerListItem/nameText"));
 
             string other = GameRun.NewFolder();
-            Play(other, Then(Then(new[] { Sync, "click accountButton", "click importProgressButton", "click GHAccountImportPanel(Clone)/emailButton",
-                "click AlertPanel(Clone)/yesButton" }, Login(email, "secret1")), "quit"));
+            GameRun imported = Play(other, Then(Then(new[] { Sync, "click accountButton", "click importProgressButton", "click GHAccountImportPanel(Clone)/emailButton",
+                "click AlertPanel(Clone)/yesButton" }, Login(email, "secret1")), "screen", "quit"));
+            Assert.Equal("Tester", imported.Text("PlayerListItem/nameText"));
             string code = "\"supportCode\":\"([A-Z0-9]+)\"";
-            Assert.Equal(Regex.Match(SaveString(folder, "global.adat"), code).Groups[1].Value, Regex.Match(SaveString(other, "global.adat"), code).Groups[1].Value);
+            Assert.Equal(Regex.Match(GameRun.SaveString(folder, "global.adat"), code).Groups[1].Value, Regex.Match(GameRun.SaveString(other, "global.adat"), code).Groups[1].Value);
         }
 
         [Fact]
@@ -210,11 +187,24 @@ namespace Tests
         }
 
         [Fact]
-        public void PrestigeIsReportedToAnalyticsAndSyncTakesTheServersIdentity() {
+        public void PrestigeIsReportedAndTheCountryPanelShowsItsArmyAndSyncTakesTheServersIdentity() {
             string folder = PlayerWithNetWorth(2e9);
-            GameRun run = Play(folder, Then(Prestige("yesButton"), "quit"));
+            GameRun run = Play(folder, Then(Prestige("yesButton"), "click countryButton", Sync, "screen", "quit"));
             Assert.Contains("GameAnalytics: NewDesignEvent Prestige:World1:1", run.Log);
-            Assert.Matches("\"countryCode\":\"UX\",\"supportCode\":\"[A-Z0-9]{8}\"", SaveString(folder, "global.adat"));
+            Assert.Matches("\"countryCode\":\"UX\",\"supportCode\":\"[A-Z0-9]{8}\"", GameRun.SaveString(folder, "global.adat"));
+            Assert.Equal("Unknown", run.Text("CountryPanel(Clone)/countryText"));
+            Assert.Equal("#1", run.Text("CountryPanel(Clone)/rankText"));
+            Assert.Equal("930", run.Text("CountryPanel(Clone)/armySentText"));
+            Assert.Equal("Your country bonus: 0%", run.Text("CountryPanel(Clone)/countryBonusText"));
+        }
+
+        [Fact]
+        public void PrestigeReachedInTheSessionTakesAtTheFirstPress() {
+            string folder = PlayerWithNetWorth(1e9 - 1e4);
+            GameRun run = Play(folder, Sync, "click PerksButton", "click FacebookLike/buyButton", "wait 3", "click MakeItRain/buyButton",
+                "click yesButton", "wait 5", "click PerksButton", OpenPrestige, "wait 1", "screen", "click PrestigePanel(Clone)/prestigeButton",
+                "click " + ConfirmPanel + "yesButton", Sync, "click collectButton", OpenPrestige, "wait 1", "screen", "quit");
+            Assert.Equal("+1%", run.Text("PrestigePanel(Clone)/prestigeBonusOldText"));
         }
 
         [Fact]
@@ -228,10 +218,15 @@ namespace Tests
         }
 
         [Fact]
-        public void WithTheServerStoppedARequestFailsAndTheGameSaysSo() {
-            GameRun run = GameRun.PlayWithServer("http://127.0.0.1:9", GameRun.NewFolder(),
-                "wait 1", "click dailyRewardsButton", "wait 1", "click collectButton", "wait 1", "screen", "quit");
-            Assert.Equal("An internet connection is required.", run.Text("Notification(Clone)/text"));
+        public void WithTheServerStoppedRequestsFailAndTheGameSaysSo() {
+            GameRun run = GameRun.PlayWithServer("http://127.0.0.1:9", GameRun.NewFolder(), Then(Then(new[] {
+                "wait 1", "click dailyRewardsButton", "wait 1", "click collectButton", "wait 1", "screen", "click accountButton", "click importProgressButton",
+                "click GHAccountImportPanel(Clone)/emailButton", "click AlertPanel(Clone)/yesButton" }, Login("nobody@example.com", "secret1")),
+                "click marketplaceButton", "wait 1", "screen", "quit"));
+            Assert.Contains("Notification(Clone)/text: An internet connection is required.", run.Output);
+            Assert.Equal("An internet connection is required.", run.Text("AlertPanel(Clone)/description"));
+            Assert.Equal("Connect to the internet to see the marketplace.", run.Text("MarketplacePanel(Clone)/noInternetText"));
+            Assert.Null(run.Text("MarketplacePanel(Clone)/dailyDealsContainer/dailyDealsTitle"));
         }
     }
 }

@@ -4,7 +4,7 @@
 // "sends" the verification e-mail: there is no mail service, so the server writes the link (/account/verify/<code>)
 // to its log (the console) and keeps the code; tests read it with GameServerApp.PendingVerificationLink. Following the
 // link (no token) verifies the account and grants the 50 diamonds the account panel promises, as server-received
-// diamonds. Login with a verified account's e-mail and password answers that account's player (its token and code).
+// diamonds. Login with a verified account's e-mail and password answers that account's player (its token, code and name).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -111,7 +111,7 @@ namespace GameServer
             {
                 throw new ServerError(403, "the account's e-mail is not verified yet");
             }
-            return new Dictionary<string, object> { ["auth_token"] = player.Token, ["player_code"] = player.Code };
+            return new Dictionary<string, object> { ["auth_token"] = player.Token, ["player_code"] = player.Code, ["name"] = player.Name };
         }
 
         static byte[] Hash(string password, byte[] salt)

@@ -2,8 +2,8 @@
 // prestige, world expansion, support save upload), answered from what the requests sent and what the server stored.
 // Register (no token) makes a new player with a new random token. Sync stores what the game reports (name, net worth,
 // best net worth, current world, the diamonds received and spent on the device) and answers what the server holds:
-// the worlds' prestige state, the world count, the country bonus and the diamond counts. Prestige and expansion go by
-// the net worth last synced. A player's diamonds: received - spent on the device + received - spent on the server.
+// the worlds' prestige state, the world count, the country bonus and the diamond counts. A prestige reports the same
+// progress first; expansion goes by the best net worth last reported. A player's diamonds: received - spent on the device + received - spent on the server.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -156,16 +156,13 @@ namespace GameServer
             };
         }
 
-        /// <summary>Stores the progress the game reports and answers what the server holds for the player.</summary>
-        static Dictionary<string, object> Sync(Call call)
+        /// <summary>Stores the net worth, the best net worth and the world that a sync or a prestige reports.</summary>
+        static void StoreProgress(Call call)
         {
             Player player = call.Player;
-            string name = call.Text("name");
             double netWorth = call.Number("net_worth");
             double maxNetWorth = call.Number("max_net_worth");
             int currentWorld = call.Int("current_world");
-            int diamondsReceived = call.Int("diamonds_received");
-            int diamondsSpent = call.Int("diamonds_spent");
             if (netWorth < 0 || maxNetWorth < 0)
             {
                 throw new ServerError(400, "a net worth can't be negative");
@@ -174,15 +171,25 @@ namespace GameServer
             {
                 throw new ServerError(400, "no world " + currentWorld);
             }
+            player.NetWorth = netWorth;
+            player.MaxNetWorth = Math.Max(player.MaxNetWorth, Math.Max(maxNetWorth, netWorth));
+            player.CurrentWorld = currentWorld;
+        }
+
+        /// <summary>Stores the progress the game reports and answers what the server holds for the player.</summary>
+        static Dictionary<string, object> Sync(Call call)
+        {
+            Player player = call.Player;
+            string name = call.Text("name");
+            int diamondsReceived = call.Int("diamonds_received");
+            int diamondsSpent = call.Int("diamonds_spent");
             if (diamondsReceived < 0 || diamondsSpent < 0)
             {
                 throw new ServerError(400, "a diamond count can't be negative");
             }
 
+            StoreProgress(call);
             player.Name = name;
-            player.NetWorth = netWorth;
-            player.MaxNetWorth = Math.Max(player.MaxNetWorth, Math.Max(maxNetWorth, netWorth));
-            player.CurrentWorld = currentWorld;
             player.DiamondsReceivedClient = diamondsReceived;
             player.DiamondsSpentClient = diamondsSpent;
             Wars.ResolveEndedWars(call.State);
@@ -215,7 +222,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Prestige of the player's current world from the net worth the server holds: the bonus
+        /// Prestige of the player's current world from the net worth it reports: the bonus
         /// c1 * (netWorth / c2) ^ c3 is added (capped at maxPrestigeBonus), the world's army becomes
         /// armyConstant1 * log10(netWorth) if higher (capped at maxArmyPerWorld) and is sent to the current war, and
         /// floor(log10(netWorth / prestigeReq)) + 1 tech cards (at most 10) are drawn from the non-golden cards.
@@ -226,6 +233,7 @@ namespace GameServer
             GameData data = state.Data;
             Player player = call.Player;
             bool withoutReset = call.Bool("prestige_without_reset");
+            StoreProgress(call);
             Wars.ResolveEndedWars(state);
             DateTime now = state.Now;
 

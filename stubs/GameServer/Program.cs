@@ -328,6 +328,11 @@ namespace GameServer
             return (int)Number(key);
         }
 
+        public bool Bool(string key)
+        {
+            return bool.Parse(Var(key));
+        }
+
         public List<int> IntList(string key)
         {
             return Var(key).Split(',').Select(v => int.Parse(v.Trim(), CultureInfo.InvariantCulture)).ToList();

@@ -5,6 +5,9 @@
 // Investment game: each UTC day one business (1..10) is drawn; the rumour names it (early_buildings: 1..5), and the
 // pick that matches it wins 1 tech card, 10 diamonds, 1 hour of make-it-rain and 1 hour of double profit; a miss
 // gives the 1 diamond the game shows for it. One play a day.
+// Marketplace: the UTC day's three deals, the same for every player (three different non-golden cards drawn with the
+// day as the seed), and, while the server vars' isNewCardPromoOn is true, the week's new card (a golden card a week,
+// Sunday to Sunday).
 using System;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Builder;
@@ -18,6 +21,37 @@ namespace GameServer
             Routes.Post(app, state, "/daily_reward/collect", CollectDailyReward);
             Routes.Get(app, state, "/investment_game/rumour", InvestmentRumour);
             Routes.Post(app, state, "/investment_game/play", PlayInvestmentGame);
+            Routes.Get(app, state, "/marketplace/info", MarketplaceInfo);
+        }
+
+        static Dictionary<string, object> MarketplaceInfo(Call call)
+        {
+            GameData data = call.State.Data;
+            DateTime day = call.State.Now.Date;
+            List<int> pool = new List<int>(data.NormalCards);
+            if (pool.Count < 3)
+            {
+                throw new ServerError(503, "fewer than three cards to deal");
+            }
+            Random random = new Random((int)(day - DateTime.UnixEpoch).TotalDays);
+            for (int i = 0; i < 3; i++)
+            {
+                int j = random.Next(i, pool.Count);
+                (pool[i], pool[j]) = (pool[j], pool[i]);
+            }
+            Dictionary<string, object> reply = new Dictionary<string, object>
+            {
+                ["daily_cards"] = pool.GetRange(0, 3),
+                ["expires_at"] = Routes.Iso(day.AddDays(1))
+            };
+            if (data.Bool("isNewCardPromoOn") && data.GoldCards.Count > 0)
+            {
+                DateTime weekStart = day.AddDays(-(int)day.DayOfWeek);
+                reply["new_card_id"] = data.GoldCards[(int)((weekStart - DateTime.UnixEpoch).TotalDays / 7) % data.GoldCards.Count];
+                reply["new_card_expires_at"] = Routes.Iso(weekStart.AddDays(7));
+                reply["new_card_next_promo_at"] = Routes.Iso(weekStart.AddDays(7));
+            }
+            return reply;
         }
 
         /// <summary>Draws count cards (from the golden or the other TechInfo cards) and gives them to the player.</summary>
