@@ -104,8 +104,16 @@ namespace Host
                 return typed;
             }
             GameObject go = FindActive(name);
+            Dropdown dropdown = go == null ? null : go.GetComponent<Dropdown>();
+            if (dropdown != null && dropdown.isActiveAndEnabled && dropdown.interactable) {
+                int option = dropdown.options.FindIndex(o => o.text == text);
+                if (option >= 0) dropdown.value = option;
+                else if (output != null) output.WriteLine("no option " + text + " in " + name);
+                Frame();
+                return option >= 0;
+            }
             InputField field = go == null ? null : go.GetComponent<InputField>();
-            bool done = field != null && field.isActiveAndEnabled;
+            bool done = field != null && field.isActiveAndEnabled && field.interactable;
             if (done) {
                 field.text = text;
                 Guard(() => field.onEndEdit.Invoke(field.text));
@@ -127,8 +135,18 @@ namespace Host
             int hash = name.LastIndexOf('#'), n = 0;
             if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
             string[] parts = name.Split('/');
-            GameObject[] found = Engine.LiveObjects().Where(go => go.activeInHierarchy && PathEndsWith(go, parts)).ToArray();
+            GameObject[] found = Engine.LiveObjects().Where(go => Shown(go) && PathEndsWith(go, parts)).ToArray();
             return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
+        }
+
+        /// <summary>Active, and not in a panel that has moved out (to the out position of its UILocationInfo, off the screen).</summary>
+        private static bool Shown(GameObject go) {
+            if (!go.activeInHierarchy) return false;
+            for (Transform t = go.transform; t != null; t = t.parent) {
+                UILocationInfo location = t.GetComponent<UILocationInfo>();
+                if (location != null && !location.isIn && location.Pos_OUT != location.Pos_IN) return false;
+            }
+            return true;
         }
 
         private static bool PathEndsWith(GameObject go, string[] parts) {
@@ -149,14 +167,14 @@ namespace Host
         static Vector2 ScreenPoint(GameObject go) { return Singleton<MainCamera>.instance.camera.WorldToScreenPoint(go.transform.position); }
 
         /// <summary>
-        /// Each active text as `path: text`, then the active touchable objects of the stage with their screen
+        /// Each text shown (a dropdown's chosen option too) as `path: text`, then the active touchable objects of the stage with their screen
         /// points, then the active buttons' names.
         /// </summary>
         public static string ScreenText() {
             StringBuilder sb = new StringBuilder();
             List<string> buttons = new List<string>(), touchables = new List<string>();
             foreach (GameObject go in Engine.LiveObjects()) {
-                if (!go.activeInHierarchy) continue;
+                if (!Shown(go)) continue;
                 foreach (string text in Texts(go)) sb.Append(PathOf(go)).Append(": ").AppendLine(text.Replace("\n", "\\n"));
                 Button button = go.GetComponent<Button>();
                 if (button != null && button.isActiveAndEnabled) buttons.Add(go.name);
@@ -177,6 +195,8 @@ namespace Host
             if (tk != null && tk.isActiveAndEnabled && !string.IsNullOrEmpty(tk.text)) yield return tk.text;
             InputField field = go.GetComponent<InputField>();
             if (field != null && field.isActiveAndEnabled) yield return field.text ?? "";
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            if (dropdown != null && dropdown.isActiveAndEnabled && dropdown.options.Count > 0) yield return dropdown.options[dropdown.value].text;
         }
     }
 }

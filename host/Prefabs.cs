@@ -89,6 +89,7 @@ namespace Host
             P("GoldChunk", () => GoldChunk("GoldChunk"));
             P("SmallGoldChunk", () => GoldChunk("SmallGoldChunk"));
             P("GoldCollectPS", GoldCollectPS);
+            P("IAPListItem", () => Done(Root<IAPListItem>("IAPListItem")));
             P("FairyChest", () => Done(new GameObject("FairyChest").AddComponent<FairyChest>()));
             P("SkillCooldownRing", () => {
                 CircleSkillFiller ring = Root<CircleSkillFiller>("SkillCooldownRing");

@@ -227,7 +227,13 @@ namespace Host
             GameObject upgradeText = UI(playerItem.gameObject, "upgradeText");
             upgradeText.AddComponent<Text>();
             playerItem.upgradeLocalizedText = upgradeText.AddComponent<LocalizedText>();
-            UI(hud, "BuyMultiplierButton").AddComponent<BuyMultiplierButton>();
+            BuyMultiplierButton multiplier = UI(hud, "BuyMultiplierButton").AddComponent<BuyMultiplierButton>();
+            ToggleGroup group = multiplier.gameObject.AddComponent<ToggleGroup>();
+            Func<string, Toggle> inGroup = name => { Toggle toggle = UI(multiplier.gameObject, name).AddComponent<Toggle>(); toggle.group = group; return toggle; };
+            multiplier.x1Toggle = inGroup("x1Toggle");
+            multiplier.x10Toggle = inGroup("x10Toggle");
+            multiplier.x100Toggle = inGroup("x100Toggle");
+            multiplier.maxToggle = inGroup("maxToggle");
             UI(hud, "UpgradeToggleButton").AddComponent<UpgradeToggleButton>();
             UI(hud, "CurrentPPS").AddComponent<CurrentPPSUI>();
             UI(hud, "CurrentPPT").AddComponent<CurrentPPTUI>();
@@ -262,7 +268,9 @@ namespace Host
 
             BuildMenuBar(hud, hudScript);
 
-            Movable(hud, "InactiveMoneyDisplay").AddComponent<InactiveMoneyDisplay>();
+            GameObject away = Movable(hud, "InactiveMoneyDisplay");
+            away.GetComponent<UILocationInfo>().Pos_OUT = new Vector3(0f, -Screen.height, 0f);
+            away.AddComponent<InactiveMoneyDisplay>();
             UI(hud, "ScreenBlocker").AddComponent<ScreenBlocker>();
             UI(hud, "FatCat").AddComponent<FatCatController>();
             GameObject skills = UI(hud, "SkillButtons");
@@ -296,6 +304,7 @@ namespace Host
             SocialMediaPerkListItem twitter = Perk<SocialMediaPerkListItem>(menuBar.perksPanel, SkillID.TwitterLike);
             twitter.currBonusType = SocialMediaBonusType.Twitter;
             twitter.url = "https://twitter.com/";
+            menuBar.iapList = UI(menuBar.perksPanel, "IAPList").transform;
 
             menuBar.techsPanel = UI(bar, "TechsPanel");
         }

@@ -52,9 +52,12 @@ public class GameModel : Singleton<GameModel>, ISavableGlobal
 		return LocalizationModel.GetLocalizedString("WORLD_NAME_" + ((int)worldID + 1));
 	}
 
+	/// <summary>
+	/// A screen as wide for its height as an iPad's (768x1024, 3/4) or wider.
+	/// </summary>
 	public static bool IsIPad()
 	{
-		return false;
+		return (float)Screen.width / Screen.height >= GHConst.IPAD_ASPECT_RATIO;
 	}
 
 	public void SetUpgradeAmount(UpgradeAmount amount)

@@ -8,9 +8,9 @@ using System.Collections.Generic;
 /// </summary>
 /// <remarks>
 /// Strings are read statically, often before this component wakes, so the doc is loaded on the
-/// first lookup. The chosen language is not saved; every start begins in English.
+/// first lookup. The chosen language is kept in the global save.
 /// </remarks>
-public class LocalizationModel : Singleton<LocalizationModel> {
+public class LocalizationModel : Singleton<LocalizationModel>, ISavableGlobal {
 
 	private const string INFO_DOC_NAME = "LocalizationUpdateInfo";
 	private const string KEY_COLUMN = "Key";
@@ -66,6 +66,16 @@ public class LocalizationModel : Singleton<LocalizationModel> {
 		if (LanguageChangedDelegate != null) {
 			LanguageChangedDelegate(language);
 		}
+	}
+
+	public SaveDict GetSaveDictGlobal() {
+		SaveDict saveDict = new SaveDict();
+		saveDict.Add("currentLanguage", (int)currentLanguage);
+		return saveDict;
+	}
+
+	public void LoadSaveDictGlobal(SaveDict saveDict) {
+		SetLanguage((Language)saveDict.GetValueOrDefault("currentLanguage", (int)Language.English));
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The HUD's menu bar: a button per tab opens its panel, and a second press closes it. The Techs tab
-/// lays out the cards held at each opening.
+/// lays out the cards held at each opening, the Perks tab the diamond packs on sale.
 /// </summary>
 public class MenuBar : MonoBehaviour
 {
@@ -10,6 +10,10 @@ public class MenuBar : MonoBehaviour
 	public MenuBarButton techsButton;
 	public GameObject perksPanel;
 	public GameObject techsPanel;
+	/// <summary>
+	/// Under perksPanel, below the perks.
+	/// </summary>
+	public Transform iapList;
 
 	Tab activeTab = Tab.Closed;
 
@@ -31,6 +35,15 @@ public class MenuBar : MonoBehaviour
 			cards.GetComponent<TechCardPanelAllScript>().InitTechCardPanelAllScript();
 		} else if (tab != Tab.Techs) {
 			foreach (Transform cards in techsPanel.transform) Destroy(cards.gameObject);
+		}
+		if (tab == Tab.Perks && activeTab != Tab.Perks) {
+			foreach (IAPItem iapItem in System.Enum.GetValues(typeof(IAPItem))) {
+				GameObject item = (GameObject)Instantiate(Resources.Load("Prefabs/IAPListItem"));
+				item.transform.SetParent(iapList, false);
+				item.GetComponent<IAPListItem>().Initialize(iapItem);
+			}
+		} else if (tab != Tab.Perks) {
+			foreach (Transform item in iapList) Destroy(item.gameObject);
 		}
 		activeTab = tab;
 		perksPanel.SetActive(tab == Tab.Perks);

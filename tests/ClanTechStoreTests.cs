@@ -171,8 +171,9 @@ namespace Tests
 
         [Fact]
         public void DiamondsArriveOnlyForAPaidVerifiedPurchase() {
-            GameRun declined = Play(GameRun.NewFolder(), "wait 5", "click marketplaceButton", "wait 1", "click boosterButton",
-                "click ConfirmationPanel(Clone)/yesButton", "wait 1", "screen", "click justEnoughButton", "wait 3", "screen", "quit");
+            GameRun declined = Play(GameRun.NewFolder(), "wait 5", "click PerksButton", "wait 1", "screen", "click IAPListItem(Clone)/buyButton#1",
+                "wait 3", "screen", "quit");
+            Assert.Contains("IAPListItem(Clone)/priceText: $0.99", declined.Output);
             Assert.Equal("The purchase was not completed.", declined.Text("AlertPanel(Clone)/description"));
             Assert.Single(All(declined, "DiamondUI/diamondCountText").Distinct());
 

@@ -21,8 +21,9 @@ namespace Tests
             string folder = GameRun.NewFolder();
             GameRun.Play(folder, "wait 135", "click Unlockable1/buyButton", "quit");
             GameRun.EditSave(folder, "World1.adat", "lastSaveTimeUTC", Utc(DateTime.UtcNow.AddHours(-1)));
-            GameRun run = GameRun.Play(folder, "wait 2", "click InactiveMoneyDisplay/closeButton", "screen", "quit");
-            Assert.Matches(@"^\$3\.6[01]K$", run.Text("InactiveMoneyDisplay/text"));
+            GameRun run = GameRun.Play(folder, "wait 2", "screen", "click InactiveMoneyDisplay/closeButton", "screen", "quit");
+            Assert.Matches(@"InactiveMoneyDisplay/text: \$3\.6[01]K\r?\n", run.Output);
+            Assert.Null(run.Text("InactiveMoneyDisplay/text"));
             Assert.Equal("Businesses with auto collect keep earning while you are away.", run.Text("AlertPanel(Clone)/description"));
         }
 

@@ -12,11 +12,6 @@ namespace Tests
     {
         static CryptoController Crypto() { return new GameObject("crypto").AddComponent<CryptoController>(); }
 
-        static string ReadSaveString(string folder, string file) {
-            string json = Crypto().DecryptFromBytes(File.ReadAllBytes(Path.Combine(folder, file)));
-            return (string)JObject.Parse(json)["saveString"];
-        }
-
         static string AdID(string saveString) {
             return Regex.Match(saveString, "\"adID\":\"([0-9a-f]{32})\"").Groups[1].Value;
         }
@@ -31,16 +26,16 @@ namespace Tests
                 string raw = File.ReadAllText(Path.Combine(folder, file));
                 Assert.DoesNotContain("saveString", raw);
             }
-            Assert.NotEmpty(AdID(ReadSaveString(folder, "global.adat")));
+            Assert.NotEmpty(AdID(GameRun.SaveString(folder, "global.adat")));
         }
 
         [Fact]
         public void SecondStartLoadsWhatTheFirstSaved() {
             string folder = GameRun.NewFolder();
             GameRun.Play(folder, "wait 1", "quit");
-            string first = AdID(ReadSaveString(folder, "global.adat"));
+            string first = AdID(GameRun.SaveString(folder, "global.adat"));
             GameRun.Play(folder, "wait 1", "quit");
-            Assert.Equal(first, AdID(ReadSaveString(folder, "global.adat")));
+            Assert.Equal(first, AdID(GameRun.SaveString(folder, "global.adat")));
         }
 
         [Fact]
@@ -56,15 +51,17 @@ namespace Tests
 
             GameRun run = GameRun.Play(folder, "wait 1", "quit");
             Assert.Contains("Save file hash check failed", run.Log);
-            string now = AdID(ReadSaveString(folder, "global.adat"));
+            string now = AdID(GameRun.SaveString(folder, "global.adat"));
             Assert.NotEqual(forged, now);
             Assert.NotEqual(original, now);
         }
 
         [Fact]
-        public void LanguageButtonSwitchesTheShownTexts() {
-            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "click Chinese", "screen", "quit");
+        public void LanguageButtonSwitchesTheShownTextsAndTheNextStartKeepsIt() {
+            string folder = GameRun.NewFolder();
+            GameRun run = GameRun.Play(folder, "wait 1", "click Chinese", "screen", "quit");
             Assert.Contains("HUD/MenuBar/PerksButton/Label: 特权", run.Output);
+            Assert.Equal("特权", GameRun.Play(folder, "wait 1", "screen", "quit").Text("PerksButton/Label"));
         }
     }
 }

@@ -22,9 +22,11 @@ namespace Tests
 
         [Fact]
         public void BuyMultiplierSwitchesTheUpgradeAmount() {
-            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "click toggleButton", "click buyMultiplierButton", "click x100Toggle", "screen", "quit");
-            Assert.Equal("x10", run.Text("UpgradeToggleButton/toggleText"));
-            Assert.Equal("Buy x100", run.Text("BuyMultiplierButton/buttonText"));
+            GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "click toggleButton", "click buyMultiplierButton", "click x100Toggle", "screen",
+                "click buyMultiplierButton", "click x1Toggle", "screen", "quit");
+            Assert.Contains("UpgradeToggleButton/toggleText: x10", run.Output);
+            Assert.Contains("BuyMultiplierButton/buttonText: Buy x100", run.Output);
+            Assert.Equal("Buy x1", run.Text("BuyMultiplierButton/buttonText"));
         }
 
         [Fact]

@@ -1,16 +1,12 @@
 // Stand-in for the Swrve SDK's SwrveSDK (global namespace, as the game names it): no Swrve service is here, so each
-// call is only recorded, as one line in Calls and in the log, and nothing is sent.
+// call is only written to the log, and nothing is sent.
 using System.Collections.Generic;
 using System.Linq;
 
 public class SwrveSDK
 {
-    /// <summary>Each call asked for, in order (a new SwrveSDK after UnityEngine.Engine.Reset()).</summary>
-    public readonly List<string> Calls = new List<string>();
-
     internal void Record(string call)
     {
-        Calls.Add(call);
         UnityEngine.Debug.Log("Swrve: " + call);
     }
 

@@ -164,8 +164,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // Not the purchasing API: the one switch a test uses to pay for the next purchase, and the transaction id
-    // of the last receipt made, which a test may hand to the server stand-in.
+    // Not the purchasing API: the one switch a test uses to pay for the next purchase.
     public static class StoreStandIn
     {
         // Stands for the store's signing key: the same constant is in the game's server stand-in
@@ -174,7 +173,6 @@ namespace UnityEngine.Purchasing
 
         private static readonly object s_Lock = new object();
         private static bool s_PayNext;
-        private static string s_LastTransactionId;
         private static bool s_ResetHooked;
 
         public static void PayNextPurchase()
@@ -183,17 +181,6 @@ namespace UnityEngine.Purchasing
             {
                 HookReset();
                 s_PayNext = true;
-            }
-        }
-
-        public static string LastTransactionId
-        {
-            get
-            {
-                lock (s_Lock)
-                {
-                    return s_LastTransactionId;
-                }
             }
         }
 
@@ -229,11 +216,6 @@ namespace UnityEngine.Purchasing
                 { "TransactionID", transactionId },
                 { "Payload", payload }
             });
-            lock (s_Lock)
-            {
-                HookReset();
-                s_LastTransactionId = transactionId;
-            }
             return receipt;
         }
 
@@ -251,7 +233,6 @@ namespace UnityEngine.Purchasing
             lock (s_Lock)
             {
                 s_PayNext = false;
-                s_LastTransactionId = null;
                 Engine.Resetting -= Clear;
                 s_ResetHooked = false;
             }

@@ -1,15 +1,11 @@
 // Stand-in for the Unity engine's Application, Time and Debug: the host plays the editor's play mode
 // on Linux; the clock moves only by the frames the host runs; the log goes to standard error.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Application
     {
-        /// <summary>URLs the game asked to open, in order (nothing is opened).</summary>
-        public static readonly List<string> OpenedURLs = new List<string>();
-
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxEditor; } }
 
         public static bool isEditor { get { return true; } }
@@ -20,8 +16,8 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
 
+        /// <summary>Nothing is opened: the URL is written to the log.</summary>
         public static void OpenURL(string url) {
-            OpenedURLs.Add(url);
             Debug.Log("OpenURL " + url);
         }
     }
@@ -56,7 +52,6 @@ namespace UnityEngine
 
         public static void LogError(object message) {
             string text = message == null ? "Null" : message.ToString();
-            Engine.Errors.Add(text);
             Console.Error.WriteLine("Error: " + text);
         }
     }

@@ -37,11 +37,6 @@ namespace UnityEngine
         /// <summary>Raised by Reset so that stand-ins with static state clear it.</summary>
         public static event Action Resetting;
 
-        /// <summary>Errors logged through Debug.LogError and exceptions thrown by game code, in order.</summary>
-        public static readonly List<string> Errors = new List<string>();
-
-        public static string CurrentScene { get; private set; }
-
         public static void RegisterScene(string name, Action builder) { sceneBuilders[name] = builder; }
 
         public static void RegisterPrefab(string path, Func<GameObject> builder) { prefabBuilders[path] = builder; }
@@ -75,7 +70,6 @@ namespace UnityEngine
             foreach (GameObject go in LiveObjects()) {
                 if (go.transform.parentTransform == null) DestroyNow(go);
             }
-            CurrentScene = name;
             Build(builder, false, true);
         }
 
@@ -140,8 +134,6 @@ namespace UnityEngine
             buildDepth = 0;
             buildingAsset = false;
             pendingScene = null;
-            CurrentScene = null;
-            Errors.Clear();
             Time.Reset();
             Input.EndFrame();
             if (Resetting != null) Resetting();
@@ -468,10 +460,6 @@ namespace UnityEngine
                     invokes.Remove(call);
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName) {
-            return invokes.Any(call => call.owner == (object)owner && call.methodName == methodName);
         }
 
         private static void RunInvokes() {

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 
-        public static Touch GetTouch(int index) { return current[index]; }
-
         internal static void Queue(Touch touch) { queued.Add(touch); }
 
         internal static void BeginFrame() {

@@ -1,5 +1,5 @@
 // Stand-in for the Zendesk SDK's ZDKConfig (namespace ZendeskSDK): no support service is here, so the set-up calls are
-// only recorded in ZDKRequests.Calls.
+// only written to the log (ZDKRequests.Record).
 namespace ZendeskSDK
 {
     public class ZDKConfig

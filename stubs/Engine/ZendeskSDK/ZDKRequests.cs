@@ -1,24 +1,14 @@
 // Stand-in for the Zendesk SDK's ZDKRequests (namespace ZendeskSDK): no support service is here, so no screen opens;
-// each call is only recorded, as one line in Calls and in the log.
-using System.Collections.Generic;
+// each call is only written to the log.
 
 namespace ZendeskSDK
 {
     public static class ZDKRequests
     {
-        /// <summary>Each Zendesk call asked for, in order; cleared by UnityEngine.Engine.Reset().</summary>
-        public static readonly List<string> Calls = new List<string>();
-
-        /// <summary>Keeps the call and writes it to the log.</summary>
+        /// <summary>Writes the call to the log.</summary>
         internal static void Record(string call)
         {
-            Calls.Add(call);
             UnityEngine.Debug.Log("Zendesk: " + call);
-        }
-
-        static ZDKRequests()
-        {
-            UnityEngine.Engine.Resetting += () => Calls.Clear();
         }
 
         public static void ShowRequestList()
