@@ -42,12 +42,13 @@ namespace Host
             if (words.Length == 0) return true;
             switch (words[0]) {
                 case "tap":
-                    GameObject target = words.Length == 2 ? FindActive(words[1]) : null;
-                    Vector2 point = words.Length >= 3
-                        ? new Vector2(Number(words[1]), Number(words[2]))
-                        : target != null ? ScreenPoint(target) : new Vector2(Screen.width / 2f, Screen.height / 2f);
-                    if (words.Length == 2 && target == null) output.WriteLine("no active object named " + words[1]);
-                    else Tap(point);
+                    if (words.Length == 2) {
+                        GameObject target = FindActive(words[1]);
+                        if (target == null) output.WriteLine("no active object named " + words[1]);
+                        else Tap(ScreenPoint(target));
+                        break;
+                    }
+                    Tap(words.Length >= 3 ? new Vector2(Number(words[1]), Number(words[2])) : new Vector2(Screen.width / 2f, Screen.height / 2f));
                     break;
                 case "click":
                     Click(words[1], output);
@@ -179,7 +180,10 @@ namespace Host
                 Button button = go.GetComponent<Button>();
                 if (button != null && button.isActiveAndEnabled) buttons.Add(go.name);
                 TouchableObject touchable = go.GetComponent<TouchableObject>();
-                if (touchable != null && touchable.isActiveAndEnabled) touchables.Add(go.name + " " + ScreenPoint(go).x.ToString("0") + " " + ScreenPoint(go).y.ToString("0"));
+                if (touchable != null && touchable.isActiveAndEnabled) {
+                    Vector2 point = ScreenPoint(go);
+                    touchables.Add(go.name + " " + point.x.ToString("0") + " " + point.y.ToString("0"));
+                }
             }
             sb.Append("touchables: ").AppendLine(string.Join(", ", touchables));
             sb.Append("buttons: ").AppendLine(string.Join(", ", buttons));
