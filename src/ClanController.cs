@@ -390,12 +390,10 @@ public class ClanController : Singleton<ClanController>
 							}
 							completionCallback(serverResp.IsSuccess);
 						});
-						// The caller can be notified here before the post completes, and again by
-						// the post callback, so completionCallback may run twice.
-						if (Singleton<GameModel>.instance.investmentGameRumorDailyID != -1)
-						{
-							completionCallback(obj: true);
-						}
+					}
+					else
+					{
+						completionCallback(obj: false);
 					}
 				}
 				else
@@ -408,12 +406,11 @@ public class ClanController : Singleton<ClanController>
 
 	public void UpdateClanSettings(string description, bool localClan, bool privateClan, int requiredNetWorthExponents, Action<bool> completionCallback)
 	{
-		// The callback always receives true; the response outcome is not checked.
 		ServerAPI.ClanConfigure(description, requiredNetWorthExponents, localClan, privateClan, populateNewToken: false, delegate(ServerResponse response)
 		{
 			if (completionCallback != null)
 			{
-				completionCallback(obj: true);
+				completionCallback(response.IsSuccess);
 			}
 		});
 	}
@@ -422,7 +419,7 @@ public class ClanController : Singleton<ClanController>
 	{
 		// Resends the current settings unchanged with populateNewToken set, then reloads clan info
 		// to read the new join code, because the configure response is not read for it.
-		ServerAPI.ClanConfigure(Singleton<ClanModel>.instance.clan.Description, Singleton<ClanModel>.instance.clan.RequiredNetWorthExponents, Singleton<ClanModel>.instance.clan.IsGlobalClan, Singleton<ClanModel>.instance.clan.IsPrivateClan, populateNewToken: true, delegate(ServerResponse response)
+		ServerAPI.ClanConfigure(Singleton<ClanModel>.instance.clan.Description, Singleton<ClanModel>.instance.clan.RequiredNetWorthExponents, !Singleton<ClanModel>.instance.clan.IsGlobalClan, Singleton<ClanModel>.instance.clan.IsPrivateClan, populateNewToken: true, delegate(ServerResponse response)
 		{
 			// On failure, or with no callback, nothing is reported back.
 			if (completionCallback != null && response.IsSuccess)
@@ -444,13 +441,13 @@ public class ClanController : Singleton<ClanController>
 	{
 		ServerAPI.ClanMemberInfo(playerID, delegate(ServerResponse response)
 		{
-			// Member fields are read from the response even after a failure, as long as the player
-			// is still in the cached member list.
+			// Member fields are read from a successful response, as long as the player is still in
+			// the cached member list.
 			if (!response.IsSuccess && response.ErrorCode.Equals("409"))
 			{
 				ClearClanFully(wasKicked: true);
 			}
-			if (Singleton<ClanModel>.instance.clan != null && Singleton<ClanModel>.instance.clan.ClanMembers != null && Singleton<ClanModel>.instance.clan.ClanMembers.ContainsKey(playerID))
+			if (response.IsSuccess && Singleton<ClanModel>.instance.clan != null && Singleton<ClanModel>.instance.clan.ClanMembers != null && Singleton<ClanModel>.instance.clan.ClanMembers.ContainsKey(playerID))
 			{
 				ClanMember clanMember = Singleton<ClanModel>.instance.clan.ClanMembers[playerID];
 				clanMember.lastInfoUpdatedTimestamp = GHTime.GetCurrentTimeUTC();
@@ -476,14 +473,17 @@ public class ClanController : Singleton<ClanController>
 	{
 		ServerAPI.ClanMemberInfo(member.playerID, delegate(ServerResponse response)
 		{
-			member.lastInfoUpdatedTimestamp = GHTime.GetCurrentTimeUTC();
-			member.clanRole = (ClanRole)Enum.Parse(typeof(ClanRole), response.GetString("role"));
-			member.netWorth = response.GetDouble("max_net_worth");
-			member.techCards = response.GetInt("tech_card_count");
-			member.cumulativeMiningCount = response.GetInt("fundraising_count");
-			if (!member.max_prestiged)
+			if (response.IsSuccess)
 			{
-				member.max_prestiged = response.GetBool("max_prestige");
+				member.lastInfoUpdatedTimestamp = GHTime.GetCurrentTimeUTC();
+				member.clanRole = (ClanRole)Enum.Parse(typeof(ClanRole), response.GetString("role"));
+				member.netWorth = response.GetDouble("max_net_worth");
+				member.techCards = response.GetInt("tech_card_count");
+				member.cumulativeMiningCount = response.GetInt("fundraising_count");
+				if (!member.max_prestiged)
+				{
+					member.max_prestiged = response.GetBool("max_prestige");
+				}
 			}
 			if (completionCallback != null)
 			{
@@ -493,17 +493,14 @@ public class ClanController : Singleton<ClanController>
 	}
 
 	/// <summary>
-	/// The name is set inside the server callback, so the returned value is the empty string unless
-	/// the callback runs before the method returns.
+	/// The name arrives with the server's reply, so it is handed to the callback.
 	/// </summary>
-	public string GetClanMemberName(string playerID)
+	public void GetClanMemberName(string playerID, Action<string> completionCallback)
 	{
-		string playerName = string.Empty;
 		ServerAPI.PlayerName(playerID, delegate(ServerResponse response)
 		{
-			playerName = response.GetString("name");
+			completionCallback(response.GetString("name"));
 		});
-		return playerName;
 	}
 
 	public void GetClanMembers(Action<bool> completionCallback)

@@ -43,13 +43,11 @@ public class ClanMember : IComparer<ClanMember>, IComparable<ClanMember>
 	
 	public int Compare(ClanMember left, ClanMember right) 
 	{
-		// The difference is truncated to int, so net worths within 1 of each other compare equal
-		// and huge gaps overflow the cast.
-		return (int)(right.netWorth - left.netWorth);
+		return right.netWorth.CompareTo(left.netWorth);
 	}
 	
 	public int CompareTo(ClanMember other)
 	{
-		return (int)(other.netWorth - netWorth);
+		return other.netWorth.CompareTo(netWorth);
 	}
 }

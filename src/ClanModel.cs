@@ -150,9 +150,9 @@ public class ClanModel : Singleton<ClanModel>, ISavableGlobal
 			userCallback(clan);
 		}
 		//userCallback will execute callback function in GetClanInfo and pass clan object created
-		else if (serverResponse.ErrorCode == "400")
+		else
         {
-			//clan was not found in server code
+			//clan was not found in server code (400), or the request failed
 			userCallback(null);
         }
 	}

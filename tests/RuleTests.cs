@@ -1,5 +1,6 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
-// multiplier, the weekly war's end, the forum's cache, the server response cache, and a refused token.
+// multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
+// requests' outcomes.
 using System;
 using System.Collections.Generic;
 using Host;
@@ -111,6 +112,64 @@ namespace Tests
             ServerRequest.OnNeedToLogin -= handler;
             Assert.True(needToLogin);
             Assert.Equal("401", answer.ErrorCode);
+        }
+        /// <summary>Frames until the server has answered (done true), at most three seconds.</summary>
+        static void Until(Func<bool> done) {
+            for (int i = 0; i < 90 && !done(); i++) GameHost.Frame();
+        }
+
+        [Fact]
+        public void ClanRequestsReportTheirOutcomeOnceAndKeepTheClansSettings() {
+            StartGame();
+            IAPModel.instance.AddDiamondsWithAnimation(300, DiamondTransactionType.Local);
+            AccountModel.instance.SyncPlayer();
+            GameHost.Frame();
+            bool? created = null;
+            ClanController.instance.CreateClan("Rules" + Guid.NewGuid().ToString("N").Substring(0, 8), "d", false, true, 0, ok => created = ok);
+            Until(() => created != null);
+            Assert.True(created);
+            Assert.True(ClanModel.instance.clan.IsGlobalClan);
+
+            string joinCode = null;
+            ClanController.instance.RefreshJoinCode(code => joinCode = code);
+            Until(() => joinCode != null);
+            Clan fetched = null;
+            ClanModel.instance.GetClanInfo(ClanModel.instance.clan.ClanID, clan => fetched = clan, true);
+            Until(() => fetched != null);
+            Assert.True(fetched.IsGlobalClan);
+
+            List<bool> shared = new List<bool>();
+            GameModel.instance.investmentGameRumorDailyID = 0;
+            ClanController.instance.ShareRumor(ok => shared.Add(ok));
+            Until(() => shared.Count > 0);
+            for (int i = 0; i < 3; i++) GameHost.Frame();
+            Assert.Equal(new[] { true }, shared);
+
+            string leader = new List<string>(ClanModel.instance.clan.ClanMembers.Keys)[0], name = null;
+            ClanController.instance.GetClanMemberName(leader, n => name = n);
+            Until(() => name != null);
+            Assert.Equal(AccountModel.instance.displayName, name);
+
+            // Refused (no token): each request still answers, with a failure.
+            AccountModel.instance.authToken = string.Empty;
+            bool? saved = null, infoOk = null, nonClanOk = null, answered = false;
+            ClanController.instance.UpdateClanSettings("new", false, true, 0, ok => saved = ok);
+            ClanController.instance.GetClanMemberInfo(leader, ok => infoOk = ok);
+            ClanController.instance.GetClanMemberInfoNonClan(new ClanMember { playerID = leader }, (ok, member) => nonClanOk = ok);
+            ClanModel.instance.GetClanInfo("NOSUCH", clan => answered = clan == null);
+            GameModel.instance.investmentGameRumorDailyID = 0;
+            ClanController.instance.ShareRumor(ok => shared.Add(ok));
+            Until(() => saved != null && infoOk != null && nonClanOk != null && answered == true && shared.Count > 1);
+            Assert.Equal(new bool?[] { false, false, false, true }, new[] { saved, infoOk, nonClanOk, answered });
+            Assert.Equal(new[] { true, false }, shared);
+        }
+
+        [Fact]
+        public void ClanMembersSortByNetWorthHighestFirst() {
+            List<ClanMember> members = new List<ClanMember> {
+                new ClanMember { netWorth = 1.2 }, new ClanMember { netWorth = 1.5 }, new ClanMember { netWorth = 4e9 }, new ClanMember { netWorth = 3e12 } };
+            members.Sort();
+            Assert.Equal(new[] { 3e12, 4e9, 1.5, 1.2 }, members.ConvertAll(m => m.netWorth));
         }
     }
 }
