@@ -361,8 +361,8 @@ public class CountryModel : Singleton<CountryModel>, ISavableGlobal {
             if (GameModel.isTestMode) {
                 string notEnoughStr = "Networth not enough to prestige: " + TeltaRel.ShowDoubleInShortString(PlayerModel.instance.netWorth) + "/" + TeltaRel.ShowDoubleInShortString(lastPrestigeNetworth);
                 NotificationModel.instance.ShowNotification(notEnoughStr, 5.0f);
-                return;
             }
+            return;
         }
         // Reset every call so a previous diamond prestige never leaks into a normal one.
         prestigeWithoutReset = false;
@@ -1091,7 +1091,7 @@ public class CountryModel : Singleton<CountryModel>, ISavableGlobal {
     /// Results are shown if the stored war expired more than 5 minutes ago, or if the latest weekly
     /// end (at warEndHour:09) is later than, or within 5 minutes before, lastWarViewed. Example:
     /// target Monday on a Wednesday gives (1 - 3 + 7) % 7 = 5, and 5 - 7 = -2, so the Monday two
-    /// days ago.
+    /// days ago. On the war day itself it is today's end once that has passed.
     /// </summary>
     public void SetNeedToShowWar(bool onStart) {
         bool needToShow = false;
@@ -1103,7 +1103,7 @@ public class CountryModel : Singleton<CountryModel>, ISavableGlobal {
         DateTime now = GHTime.currentTimeUTC;
         DateTime warEndMonday = new DateTime(now.Year, now.Month, now.Day, ServerVarsModel.warEndHour, 9, 0);//setting war end 9 minutes later than normal to avoid pop up if battle ends at exactly monday 12am sharp
         int daysToDeduct = 7;
-        if (warEndMonday.DayOfWeek != DayOfWeek.Sunday) {
+        if (warEndMonday.DayOfWeek != (DayOfWeek)ServerVarsModel.warEndDayOfWeek || warEndMonday > now) {
             daysToDeduct = (ServerVarsModel.warEndDayOfWeek - (int)warEndMonday.DayOfWeek + 7) % 7;
         }
         warEndMonday = warEndMonday.AddDays(daysToDeduct - 7);

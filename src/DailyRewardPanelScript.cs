@@ -101,7 +101,10 @@ public class DailyRewardPanelScript : PanelScript
 			tomorrow = GHTime.currentTimeUTC.AddDays (1).Date;
 			resetCollected ();
 			ResetSlotData ();
-			PanelModel.instance.CreateAlertPanel (LocalizationModel.GetLocalizedString ("DAILY_REWARD_EXPIRED"), LocalizationModel.GetLocalizedString ("DAILY_REWARD_EXPIRED_TITLE"));
+			// Only a day missed breaks the streak; a reward collected yesterday leaves it intact.
+			if (DailyRewardModel.instance.dailyRewardDateLastCollected.Date.AddDays (1) < GHTime.currentTimeUTC.Date) {
+				PanelModel.instance.CreateAlertPanel (LocalizationModel.GetLocalizedString ("DAILY_REWARD_EXPIRED"), LocalizationModel.GetLocalizedString ("DAILY_REWARD_EXPIRED_TITLE"));
+			}
 		}
 		if (collected) {
 			// The countdown shows only hours, minutes and seconds, which works while the deadline

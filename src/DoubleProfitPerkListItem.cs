@@ -23,10 +23,12 @@ public class DoubleProfitPerkListItem : PerkListItem
 		if(skillInfo.status == SkillStatus.OnCooldown)
 		{
 			buyButton.gameObject.SetActive(false);
+			activatedTextGO.SetActive(true);
 			// Time left is in seconds and is shown as hours, minutes and seconds.
 			activatedTimerText.text = TeltaRel.ShowTimeSpanHoursMinutesSeconds(System.TimeSpan.FromSeconds(BusinessModel.instance.GetDoubleDiamondTimeLeft()));
 		}else{
 			buyButton.gameObject.SetActive(true);
+			activatedTextGO.SetActive(false);
 		}
 	}
 

@@ -652,6 +652,7 @@ public sealed class GlobalLeaderboardPanelScript : PanelScript
 		}
 		else if ((GHTime.currentTimeUTC - lastClickedLoadAttempt).TotalSeconds > 5)
 		{
+			lastClickedLoadAttempt = GHTime.currentTimeUTC;
 			ServerAPI.GlobalLeaderboard(CountryLeaderboardCallback, false);
 		}
 	}
@@ -670,6 +671,7 @@ public sealed class GlobalLeaderboardPanelScript : PanelScript
 		}
 		else if ((GHTime.currentTimeUTC - lastClickedLoadAttempt).TotalSeconds > 5)
 		{
+			lastClickedLoadAttempt = GHTime.currentTimeUTC;
 			ServerAPI.GlobalLeaderboard(GlobalLeaderboardCallBack, false);
 		}
 	}
@@ -688,6 +690,7 @@ public sealed class GlobalLeaderboardPanelScript : PanelScript
 		}
 		else if ((GHTime.currentTimeUTC - lastClickedLoadAttempt).TotalSeconds > 5)
 		{
+			lastClickedLoadAttempt = GHTime.currentTimeUTC;
 			ServerAPI.ClanLeaderboard(ClanLeaderboardCallBack, null);
 		}
 	}
@@ -721,7 +724,7 @@ public sealed class GlobalLeaderboardPanelScript : PanelScript
 				resultCountryList = result.GetList("country_leaderboard");
 			}
 			
-			// Setting the load time here starts the 5-second window for later taps.
+			// A tab's request starts the 5-second window for later taps; the reply starts it again.
 			lastClickedLoadAttempt = GHTime.currentTimeUTC;
 			
 			leaderboardDataLoaded = true;

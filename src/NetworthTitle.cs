@@ -54,8 +54,8 @@ public class NetworthTitle : MonoBehaviour {
         } else {
             double currentNetworth = System.Math.Pow(10, (double)titleIndex);
             double nextNetworth = System.Math.Pow(10, (double)titleIndex + 1);
-            // Progress is measured from 10^index. For example, with index 3 and net worth 5000,
-            // the fill is (5000-1000)/10000 = 0.4.
+            // Progress is measured from 10^index to 10^(index+1). For example, with index 3 and net
+            // worth 5000, the fill is (5000-1000)/(10000-1000) = 0.44.
             double diffNetworth = AchievementModel.instance.statsMaxNetworth - currentNetworth;
             
             // Below 10^index the difference is clamped to a small positive value so the bar never
@@ -69,7 +69,7 @@ public class NetworthTitle : MonoBehaviour {
                 nextNetworth = 1;
             }
             
-            percentage = diffNetworth / nextNetworth;
+            percentage = diffNetworth / (nextNetworth - currentNetworth);
             
             if (percentage > 1) {
                 percentage = 1;

@@ -36,16 +36,21 @@ public class SaveModel : Singleton<SaveModel>
         if (!forceSave && saveTimer>0)
         {
             // Repeated calls within the interval collapse into one deferred save, which runs
-            // MIN_SAVE_INTERVAL seconds after the last call. The deferred call comes in with
-            // forceSave false, but by then saveTimer has run out.
-            CancelInvoke("Save"); // reset the timer
-            Invoke("Save",MIN_SAVE_INTERVAL); // save after the minimum save delay
+            // MIN_SAVE_INTERVAL seconds after the last call. Invoke calls only a method without
+            // parameters, so the deferred save goes through SaveSoon, which saves then.
+            CancelInvoke("SaveSoon"); // reset the timer
+            Invoke("SaveSoon",MIN_SAVE_INTERVAL); // save after the minimum save delay
         }
         else
         {
 
             SaveMethod();
         }
+    }
+
+    void SaveSoon()
+    {
+        Save(true);
     }
 
     public void SaveGlobal()

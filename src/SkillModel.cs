@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -71,13 +72,14 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
             string amountText;
             if (infoDoc.TryGetCell<string>(row, "Amount", out amountText, false))
             {
-                // Per-level values separated by '/', index 0 is level 1. float.Parse throws on a
-                // malformed part, aborting the whole parse.
+                // Per-level values separated by '/', index 0 is level 1, with a dot decimal
+                // separator whatever the device's locale. float.Parse throws on a malformed part,
+                // aborting the whole parse.
                 string[] amountParts = amountText.Split('/');
                 parsedInfo.amounts = new List<float>(amountParts.Length);
                 for (int i = 0; i < amountParts.Length; i++)
                 {
-                    parsedInfo.amounts.Add(float.Parse(amountParts[i]));
+                    parsedInfo.amounts.Add(float.Parse(amountParts[i], CultureInfo.InvariantCulture));
                 }
             }
 
@@ -90,7 +92,7 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
                 {
                     // Table cooldowns are in minutes; stored in seconds, e.g. "5/4" becomes 300
                     // and 240.
-                    parsedInfo.cooldowns.Add(float.Parse(cooldownParts[i]) * 60f);
+                    parsedInfo.cooldowns.Add(float.Parse(cooldownParts[i], CultureInfo.InvariantCulture) * 60f);
                 }
             }
 
@@ -141,7 +143,7 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
         {
             Singleton<BonusModel>.instance.ModifyBonus(BonusType.AllProfit, allSkillInfos[SkillID.DoubleProfitDiamond].amount);
         }
-        if (IsFatCatOn())
+        if (IsFatCatOn() || IsIGDoubleProfitOn())
         {
             Singleton<BonusModel>.instance.ModifyBonus(BonusType.AllProfit, allSkillInfos[SkillID.DoubleProfitVideo].amount);
         }
@@ -242,10 +244,11 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
                 Singleton<BonusModel>.instance.ModifyBonus(BonusType.TapProfit, 1f / skillInfo.amount);
             }
         }
-        else if (skillID == SkillID.DoubleProfitDiamond || skillID == SkillID.DoubleProfitVideo)
+        else if (skillID == SkillID.DoubleProfitDiamond || skillID == SkillID.DoubleProfitVideo || skillID == SkillID.DoubleProfitIG)
         {
             // These skip Active: the profit bonus holds for the whole cooldown and is removed when
-            // it returns to Ready.
+            // it returns to Ready. The video and the manual double profit share one bonus, removed
+            // once neither is on.
             if (skillStatus == SkillStatus.OnCooldown)
             {
                 if (skillID == SkillID.DoubleProfitDiamond)
@@ -259,7 +262,7 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
                     Singleton<BonusModel>.instance.ModifyBonus(BonusType.AllProfit, skillInfo.amount);
                 }
             }
-            else if (skillStatus == SkillStatus.Ready)
+            else if (skillStatus == SkillStatus.Ready && (skillID == SkillID.DoubleProfitDiamond || !IsFatCatOn() && !IsIGDoubleProfitOn()))
             {
                 Singleton<BonusModel>.instance.ModifyBonus(BonusType.AllProfit, 1f / skillInfo.amount);
             }
@@ -371,10 +374,10 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
         }
         if (skillID == SkillID.BusinessDuration || skillID == SkillID.CritChance)
         {
-            int levelDifference = allSkillInfos[skillID].level - newLevel;
-            // Rescales the live bonus when the level changes while it is applied; equal levels
-            // give factor 1, a no-op.
-            float bonusFactor = levelDifference > 0 ? GetSkillAmount(skillID, newLevel) / GetSkillAmount(skillID, levelDifference) : 1f;
+            // An upgrade adds one level. Rescales the live bonus when the level changes while it is
+            // applied; otherwise factor 1, a no-op.
+            int levelDifference = allSkillInfos[skillID].status == SkillStatus.Active ? 1 : 0;
+            float bonusFactor = levelDifference > 0 ? GetSkillAmount(skillID, newLevel) / GetSkillAmount(skillID, newLevel - levelDifference) : 1f;
             BonusType bonusType = BonusType.None;
             switch (skillID)
             {
@@ -549,18 +552,22 @@ public class SkillModel : Singleton<SkillModel>, ISavableGlobal, ISavableLocal
     {
         bool result = false;
         SkillInfo skillInfo = allSkillInfos[SkillID.DoubleProfitIG];
+        bool alreadyOn = IsIGDoubleProfitOn();
         skillInfo.cooldownTimer += duration;
         skillInfo.activeTimer += duration;
         skillInfo.status = SkillStatus.OnCooldown;
-        activatedSkills.Add(skillInfo);
+        if (!alreadyOn)
+        {
+            activatedSkills.Add(skillInfo);
+        }
         if (skillStatusChangedDelegate != null)
         {
             skillStatusChangedDelegate(skillInfo.ID, skillInfo.status);
         }
         Singleton<BusinessModel>.instance.AddDoubleProfitVideoTime(duration);
-        // Adds the profit bonus only when one of the two is off; with both on it is not stacked
-        // again.
-        if (!IsFatCatOn() || !IsIGDoubleProfitOn())
+        // Adds the profit bonus only when neither was on; an extension or the video's bonus is
+        // not stacked again.
+        if (!IsFatCatOn() && !alreadyOn)
         {
             Singleton<BonusModel>.instance.ModifyBonus(BonusType.AllProfit, allSkillInfos[SkillID.DoubleProfitVideo].amount);
         }

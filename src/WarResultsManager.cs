@@ -149,9 +149,8 @@ public partial class WarResultsManager : MonoBehaviour {
                 
                 currentCountry = numCountries;         
                 
-                // Scales progress into 0..1 for the speed curve. With a single entry numCountries
-                // is 0 and this is infinity.
-                numCountryMultiplier = 1f / numCountries;
+                // Scales progress into 0..1 for the speed curve. A single entry counts as one step.
+                numCountryMultiplier = 1f / Mathf.Max(numCountries, 1);
             }
         }        
         else {            
@@ -171,7 +170,7 @@ public partial class WarResultsManager : MonoBehaviour {
         newsReport.PlayAnimation(WarNewsAnimations.Enter);
         newsScreen.PlayAnimation(WarNewsAnimations.Enter);
         
-        StartCoroutine(DelayWarSound());
+        StartCoroutine("DelayWarSound");
         
         // A screen clip cannot be drawn more often than there are distinct clips.
         int playCount = numScreenAnimPlay;
@@ -367,6 +366,7 @@ public partial class WarResultsManager : MonoBehaviour {
         if (!showingWar) {
             newsReport.PlayAnimation(WarNewsAnimations.AnimWarResult);            
             
+            StopCoroutine("DelayWarSound");
             if (newsSound != null)
                 newsSound.Stop();                
             

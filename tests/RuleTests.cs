@@ -1,8 +1,11 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
-// requests' outcomes.
+// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, and the deferred save.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -170,6 +173,81 @@ namespace Tests
                 new ClanMember { netWorth = 1.2 }, new ClanMember { netWorth = 1.5 }, new ClanMember { netWorth = 4e9 }, new ClanMember { netWorth = 3e12 } };
             members.Sort();
             Assert.Equal(new[] { 3e12, 4e9, 1.5, 1.2 }, members.ConvertAll(m => m.netWorth));
+        }
+        [Fact]
+        public void SkillBonusesComeOffAsTheyWentOnAndAManualDoubleProfitOutlastsARestart() {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+            Environment.CurrentDirectory = GameRun.NewFolder();
+            GameHost host = new GameHost();
+            // A device whose locale writes decimals with a comma (the host's own culture is the invariant one).
+            CultureInfo commaDecimals = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            commaDecimals.NumberFormat.NumberDecimalSeparator = ",";
+            commaDecimals.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = commaDecimals;
+            try { host.Start(); host.Wait(2); } finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+            SkillModel skills = SkillModel.instance;
+            BonusModel bonus = BonusModel.instance;
+            // The table's dot decimals whatever the locale.
+            Assert.Equal(2.5f, skills.GetSkillAmount(SkillID.BusinessDuration, 2));
+            double speed = bonus.GetBonus(BonusType.AllBusinessSpeed), profit = bonus.GetBonus(BonusType.AllProfit);
+            skills.UpgradeSkill(SkillID.BusinessDuration);
+            skills.ActivateSkill(SkillID.BusinessDuration);
+            skills.UpgradeSkill(SkillID.BusinessDuration);
+            Assert.Equal(speed * 2.5, bonus.GetBonus(BonusType.AllBusinessSpeed), 3);
+            host.Wait(31);
+            Assert.Equal(speed, bonus.GetBonus(BonusType.AllBusinessSpeed), 3);
+
+            // A manual double profit (a daily reward, an investment prize), extended while on, saved and loaded.
+            skills.ActivateDoubleProfitManually(5f);
+            skills.ActivateDoubleProfitManually(5f);
+            Assert.Equal(profit * 2, bonus.GetBonus(BonusType.AllProfit), 3);
+            host.Wait(2);
+            SaveModel.instance.Save(true);
+            host = new GameHost();
+            host.Start();
+            host.Wait(1);
+            Assert.Equal(profit * 2, BonusModel.instance.GetBonus(BonusType.AllProfit), 3);
+            host.Wait(5.5f);
+            Assert.True(SkillModel.instance.IsIGDoubleProfitOn());
+            host.Wait(4);
+            Assert.False(SkillModel.instance.IsIGDoubleProfitOn());
+            Assert.Equal(profit, BonusModel.instance.GetBonus(BonusType.AllProfit), 3);
+        }
+
+        [Fact]
+        public void PrestigeNeedsTheNetWorthAndWarResultsFollowTheWarDay() {
+            StartGame();
+            CountryModel country = CountryModel.instance;
+            Assert.True(AccountModel.instance.IsSyncedToServer());
+            country.Prestige(false);
+            Assert.False(country.isPrestiging);
+
+            // The data's war ends Mondays at 0:00 (results from 0:09); 2026-12-07 is a Monday.
+            FieldInfo start = typeof(GHTime).GetField("startTimeUTC", BindingFlags.NonPublic | BindingFlags.Static);
+            object realStart = start.GetValue(null);
+            typeof(CountryModel).GetProperty("warEndsAt").SetValue(country, DateTime.MaxValue);
+            DateTime monday = new DateTime(2026, 12, 7);
+            try {
+                foreach ((DateTime now, DateTime viewed, bool show) in new[] {
+                    (monday.AddDays(6.5), monday.AddHours(6), false),
+                    (monday.AddDays(7.5), monday.AddDays(6.5), true),
+                    (monday.AddDays(7).AddMinutes(5), monday.AddDays(6.5), false) }) {
+                    start.SetValue(null, now);
+                    country.lastWarViewed = viewed;
+                    country.SetNeedToShowWar(false);
+                    Assert.Equal(show, country.needToShowWarResults);
+                }
+            } finally { start.SetValue(null, realStart); }
+        }
+
+        [Fact]
+        public void SaveWithinTheIntervalIsWrittenOnceTheIntervalEnds() {
+            GameHost host = StartGame();
+            SaveModel.instance.Save(true);
+            AccountModel.instance.displayName = "Saved Later";
+            SaveModel.instance.Save();
+            host.Wait(6);
+            Assert.Contains("Saved Later", GameRun.SaveString(Environment.CurrentDirectory, "global.adat"));
         }
     }
 }

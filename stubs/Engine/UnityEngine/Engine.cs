@@ -468,10 +468,10 @@ namespace UnityEngine
                 if (call.owner.destroyed) { invokes.Remove(call); continue; }
                 if (call.repeatRate > 0f) call.dueTime += call.repeatRate; else invokes.Remove(call);
                 MethodInfo m = FindMethod(call.owner.GetType(), call.methodName);
-                if (m == null || m.GetParameters().Any(p => !p.IsOptional)) {
+                if (m == null || m.GetParameters().Length > 0) {
                     Debug.LogError("Trying to Invoke method: " + call.owner.GetType().Name + "." + call.methodName + " couldn't be called.");
                 } else {
-                    Invoke(m, call.owner, m.GetParameters().Select(p => p.DefaultValue).ToArray());
+                    Invoke(m, call.owner, new object[0]);
                 }
             }
         }
