@@ -76,8 +76,10 @@ public class UnlockableListItem : MonoBehaviour {
     }
 
     void UpdateLanguage(Language language) {
-        // Uses index without the bounds check Refresh makes, so it assumes the slot still has an
-        // entry.
+        // A slot past the end of the list is hidden and has no entry; Refresh names it when it shows.
+        if (index >= Singleton<UnlockablesModel>.instance.currentUnlockables.Count) {
+            return;
+        }
         UnlockableInfo info = Singleton<UnlockablesModel>.instance.GetUnlockablesInfo(Singleton<UnlockablesModel>.instance.currentUnlockables[index]);
         nameText.text = info.GetName();
         descriptionText.text = info.GetDescription();

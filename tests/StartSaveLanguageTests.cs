@@ -63,5 +63,15 @@ namespace Tests
             Assert.Contains("HUD/MenuBar/PerksButton/Label: 特权", run.Output);
             Assert.Equal("特权", GameRun.Play(folder, "wait 1", "screen", "quit").Text("PerksButton/Label"));
         }
+
+        [Fact]
+        public void LanguageChangeWithFewerOffersThanSlotsRenamesTheOffersLeft() {
+            string folder = GameRun.NewFolder();
+            GameRun.Play(folder, "wait 1", "quit");
+            GameRun.EditSave(folder, "World1.adat", "lastUnlockableID", "51", "money", "1000");
+            GameRun run = GameRun.Play(folder, "wait 1", "click Unlockable0/buyButton", "click Chinese", "screen", "quit");
+            Assert.Null(run.Text("Unlockable9/nameText"));
+            Assert.DoesNotContain("Error:", run.Log);
+        }
     }
 }
