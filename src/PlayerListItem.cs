@@ -86,6 +86,7 @@ public class PlayerListItem : MonoBehaviour
     }
 	void OnDestroy()
 	{
+		Singleton<PlayerModel>.instance.levelChangedDelegate -= levelChangedHandler;
 		Singleton<PlayerModel>.instance.TapProfitChangedDelegate -= TapProfitChangedHandler;
         Singleton<PlayerModel>.instance.SlowMoneyChangedDelegate -= MoneyChangedHandler;
         Singleton<GameModel>.instance.UpgradeAmountChangedDelegate -= UpgradeAmountChangedHandler;
@@ -235,6 +236,7 @@ public class PlayerListItem : MonoBehaviour
 			if (Singleton<PlayerModel>.instance.IsReadyToTransform())
 			{
 				// colored as enabled and can always be used..
+				this.enabled = true;
 				upgradeLocalizedText.SetStringID("TRANSFORM");
 				upgradeLocalizedText.SetPostfix(string.Empty);
                 upgradeButtonImage.sprite = buttonSpriteGolden;

@@ -21,6 +21,16 @@ namespace Tests
         }
 
         [Fact]
+        public void TapperAtTheLastLevelTransforms() {
+            string folder = GameRun.NewFolder();
+            GameRun.Play(folder, "wait 1", "quit");
+            GameRun.EditSave(folder, "World1.adat", "level", "100");
+            GameRun run = GameRun.Play(folder, "wait 1", "screen", "click upgradeButton", "wait 1", "screen", "quit");
+            Assert.Contains("PlayerListItem/upgradeText/targetText: Transform", run.Output);
+            Assert.DoesNotContain("upgradeButton", run.Output.Split("buttons: ")[2]);
+        }
+
+        [Fact]
         public void BuyMultiplierSwitchesTheUpgradeAmount() {
             GameRun run = GameRun.Play(GameRun.NewFolder(), "wait 1", "click toggleButton", "click buyMultiplierButton", "click x100Toggle", "screen",
                 "click buyMultiplierButton", "click x1Toggle", "screen", "quit");
