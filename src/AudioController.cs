@@ -255,12 +255,12 @@ public class AudioController : MonoBehaviour
     public AudioSource PlayUISound(SoundEnum iAudioEnum, float iVolume = 1.0f)
     {
         AudioClip toPlay = LoadSoundFromEnum(iAudioEnum);
-        return PlaySound(toPlay, null, iVolume, uiGroup);
+        return PlaySound(toPlay, null, iVolume, uiGroup, true);
     }
 
     public AudioSource PlayUISound(AudioClip iAudioClip, float iVolume = 1.0f)
     {
-        return PlaySound(iAudioClip, null, iVolume, uiGroup);
+        return PlaySound(iAudioClip, null, iVolume, uiGroup, true);
     }
 
     public AudioSource PlaySound(AudioClip iAudio, Vector3 iPosition, float volume = 1.0f)
@@ -731,8 +731,8 @@ public class AudioController : MonoBehaviour
 
     /// <summary>
     /// Starts near zero and rises linearly to endVolume over time seconds. For example, 1.0 over 5
-    /// s rises by 0.2 per second. The last step can overshoot endVolume, though AudioSource clamps
-    /// volume to 1.
+    /// s rises by 0.2 per second. The last step can overshoot endVolume. AudioSource clamps volume
+    /// to 1, so an endVolume above 1 ends the fade at 1.
     /// </summary>
     IEnumerator FadeIn(AudioSource source, float endVolume, float time)
     {
@@ -740,7 +740,7 @@ public class AudioController : MonoBehaviour
         source.volume = 0.0005f;
         float divisions = endVolume / time;
         
-        while (source.volume < endVolume)
+        while (source.volume < Mathf.Min(endVolume, 1f))
         {
             source.volume += divisions * Time.deltaTime;
             yield return null;
