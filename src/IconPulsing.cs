@@ -23,9 +23,9 @@ public class IconPulsing : MonoBehaviour{
 
     IEnumerator PulseIcon(){
         
-        // The flag is read only before each full pass, so clearing it lets the current pass finish
-        // first.
-        while (repeat)
+        // The flag is read only after each full pass, so every pass runs once and clearing it lets
+        // the current pass finish first.
+        do
         {           
         for (int i = 0; i < pulses.Length; i++)
             {
@@ -39,7 +39,7 @@ public class IconPulsing : MonoBehaviour{
                 // after the previous one ends.
                 yield return new WaitForSeconds(currPulse.delayTilNextPulse);
             }
-        }
+        } while (repeat);
     }
 
 	void OnDisable () {

@@ -36,6 +36,9 @@ public class MinerScript : MonoBehaviour {
 		if (!isInit){
 			Init();
 		}
+		if (finalPoint == null){
+			return;
+		}
 		// Linear step from the start point to finalPoint, with z forced to 0. For example,
 		// progress 0.5 from (0,0) to (10,4) gives (5,2).
 		this.transform.parent.localPosition = Vector3.Scale(new Vector3(1,1,0), originalSpot + (finalPoint.transform.localPosition - originalSpot) * progress);

@@ -10,11 +10,12 @@ public class RainbowText : MonoBehaviour
     public float frequency = 100f;
     private Text textToChange;
     private string text;
-    private float phase = Random.Range(0, 360);
+    private float phase;
     public float phaseStep = 0.1f;
 
     void Start()
     {
+        phase = Random.Range(0, 360);
         textToChange = GetComponent<Text>();
         if (textToChange != null)
         {
