@@ -44,6 +44,7 @@ public class AchievementListItem : MonoBehaviour {
     public void OnAchievementUpdated () {
         if (achievementInfo.status == AchievementStatus.Completed) {
             collectButton.gameObject.SetActive (false);
+            completeText.SetActive (true);
 
             //Fill stars
             for (int i = 0; i <= (int)achievementInfo.tier - 1; i++) {

@@ -52,7 +52,7 @@ public class GoldBarScript : MonoBehaviour
 		{
 			// Adds extra downward acceleration until the first collision. After that, only the
 			// rigidbody's own gravity settings apply.
-			rigidbody.AddForce(Vector3.up * -13.5f * rigidbody.mass,ForceMode.Acceleration);
+			rigidbody.AddForce(Vector3.up * -13.5f,ForceMode.Acceleration);
 		}
 	}
 	

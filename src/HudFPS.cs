@@ -12,7 +12,7 @@ public class HUDFPS : MonoBehaviour {
 		timeleft -= Time.deltaTime;
 		// Adds this frame's rate scaled by timeScale, so the readout is 0 while paused. At 60 FPS
 		// over 0.5 s, 30 frames add 1800 and 1800/30 gives 60.
-		accum += Time.timeScale/Time.deltaTime;
+		accum += Time.deltaTime > 0f ? Time.timeScale/Time.deltaTime : 0f;
 		
 		++frames;
 

@@ -31,8 +31,8 @@ public class LWFColorChangeScript<T> : MonoBehaviour where T : LWFObject  {
 	/// </summary>
 	public void SetColor(Color newColor) {
 		lwfColor = newColor;
-		// Multiplies each channel with no added offset.
-		sprite.lwf.rootMovie.SetColorTransform(new LWF.ColorTransform(lwfColor.r, lwfColor.g, lwfColor.b, lwfColor.a, 0, 0, 0, 0));
+		// Tinted through the current money colour, so Normal and Special keep their override.
+		OnMoneyColorChangedHandler(Singleton<MoneyStateController>.instance.CurrentColor);
 	}
 	
 	void OnMoneyColorChangedHandler(MoneyColor newColor) {

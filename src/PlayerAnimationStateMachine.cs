@@ -77,6 +77,7 @@ public partial class PlayerAnimationStateMachine : MonoBehaviour
     private int idleCount = 0;
     private bool isGettingCritBundle = false;
     private bool waitingForAction = false;
+    private Coroutine tweenCoroutine;
 
     private Vector3 nextPosition = Vector3.zero;
     private Vector3 goingForPosition = Vector3.zero;
@@ -154,12 +155,14 @@ public partial class PlayerAnimationStateMachine : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops every pending step and any wait in progress, whatever the state. A running tween
-    /// coroutine keeps moving its object.
+    /// Drops every pending step and any wait in progress, whatever the state. A running tween or
+    /// frame wait is stopped, so it cannot release the next sequence's wait early.
     /// </summary>
     public void Interrupt()
     {
         actionQueue.Clear();
+        StopCoroutine("WaitForFrames");
+        if (tweenCoroutine != null) StopCoroutine(tweenCoroutine);
         waitingForAction = false;
     }
 
@@ -176,7 +179,7 @@ public partial class PlayerAnimationStateMachine : MonoBehaviour
 
     void ScheduleAnimationTween(GameObject gameObj, Vector3 endPos, float time)
     {
-        actionQueue.Enqueue(() => { StartCoroutine(DoAnimationTween(gameObj, endPos, time)); return true; });
+        actionQueue.Enqueue(() => { tweenCoroutine = StartCoroutine(DoAnimationTween(gameObj, endPos, time)); return true; });
     }
 
     /// <summary>

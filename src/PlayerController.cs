@@ -621,6 +621,7 @@ public class PlayerController : Singleton<PlayerController>
         queue.RecycleAll(true);
         if((object)lastAutoTapCoroutine != null){
             StopCoroutine(lastAutoTapCoroutine);
+            autoTapAnimation.StopMakingItRain();
         }
     }
 
