@@ -100,6 +100,7 @@ public class ClanCreatePanel : PanelScript
                 string titleNumberString = title.Split('(', ')')[1];
                 if(int.Parse(titleNumberString) == ClanModel.instance.clan.RequiredNetWorthExponents)
                 {
+                    currTitleIndex = i;
                     requiredNetworthText.text = LocalizationModel.GetLocalizedString(locTitles[i]) + " " + titles[i];
                 }
             }
@@ -162,6 +163,12 @@ public class ClanCreatePanel : PanelScript
             ScreenBlocker.Remove(screenBlockedId);
             screenBlockedId = -1;
         }
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        ScreenBlocker.Remove(screenBlockedId);
     }
 
     private void CreateButtonClicked()
@@ -240,7 +247,7 @@ public class ClanCreatePanel : PanelScript
                 // The local clan copy is updated only after the server confirms, so a failed save
                 // leaves the model untouched.
                 ClanModel.instance.clan.Description = descriptionInputField.text;
-                if(visibilityToggle.selectedIndex == 0)
+                if(visibilityToggle.selectedIndex == 1)
                 {
                     ClanModel.instance.clan.CountryCode = null;
                 }

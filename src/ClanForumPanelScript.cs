@@ -316,15 +316,19 @@ public class ClanForumPanelScript : PanelScript {
     ClanOpenButton.instance.ForumOpen (false);
   }
 
-  private void UpdateMembersThenGetCount () {
+  private void UpdateMembersThenGetCount (bool fillList = true) {
     // Send request to server then update number of players
     Singleton<ClanController>.instance.GetClanMembers (success => {
       if (success) {
         // If player is not a member of the list, it means they got kicked out
         if (Singleton<ClanModel>.instance.clan.ClanMembers.ContainsKey (Singleton<ClanModel>.instance.player.playerID)) {
           UpdateMemberCount ();
-          AddExistingMessagesToList ();
-          StartCoroutine ("RefreshMessages");
+          // Only the first load fills the list and starts polling; a refresh from new messages
+          // just updates the count.
+          if (fillList) {
+            AddExistingMessagesToList ();
+            StartCoroutine ("RefreshMessages");
+          }
         } else {
           Singleton<PanelModel>.instance.CreateAlertPanel ("You have been kicked from the clan");
           Singleton<ClanModel>.instance.clan = null; // This would close the forum panel
@@ -507,7 +511,7 @@ public class ClanForumPanelScript : PanelScript {
     if (Singleton<ClanModel>.instance.clan.ClanMembers != null) {
       UpdateMemberCount ();
     } else {
-      UpdateMembersThenGetCount ();
+      UpdateMembersThenGetCount (false);
     }
 
     // See if the scrollrect is scrolled to the bottom, if not leave it alone

@@ -45,6 +45,7 @@ public class ClanLeaderboardMemberListScript : PanelScript
 	
 	public void Init(string clanCode)
 	{
+		GetAllInfo(clanCode);
 	}
 	
 	public override void UpdateLanguage(Language language)
@@ -62,8 +63,8 @@ public class ClanLeaderboardMemberListScript : PanelScript
 			{
 				if(response.IsSuccess)
 				{
-					// Builds the team from the server reply; member population reads it, so it
-					// must arrive first.
+					// Builds the team from the server reply; member population reads it, so the
+					// member list is asked for only once it is here.
 					clan = new Clan();
 					clan.ClanID = response.GetString("clan_code");
 					clan.Name = response.GetString("name");
@@ -74,6 +75,7 @@ public class ClanLeaderboardMemberListScript : PanelScript
 					clan.Rank = response.GetInt("rank");
 					clan.IsPrivateClan = response.GetBool("private", false);
 					clan.JoinCode = response.GetString("password");
+					GetMemberList(clanCode);
 				}
 			}
 			), null);
@@ -125,9 +127,8 @@ public class ClanLeaderboardMemberListScript : PanelScript
 	// Compare 2 members by score
 	private static int MemberSorter(ClanMember mem1, ClanMember mem2)
 	{
-		// Never returns 0, even for equal scores or the same member, so it breaks the comparison
-		// contract List.Sort expects.
-		return mem1.score >= mem2.score ? -1 : 1;
+		// Highest score first; equal scores compare as 0, as List.Sort expects.
+		return mem2.score.CompareTo(mem1.score);
 	}
 
 	void PopulateMemberList()

@@ -118,9 +118,9 @@ public class ClanMemberInfoPanelScript : PanelScript
             {
                 if (success)
                 {
-                    // Leaderboard members come back as a new object, so the field is replaced
-                    // rather than updated in place before redrawing.
-                    member = newMember;
+                    // The fetched member comes back through the callback, so the field is replaced
+                    // with it before redrawing.
+                    this.member = newMember;
                     UpdateMemberInfo();
                 }
             });

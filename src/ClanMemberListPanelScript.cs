@@ -204,9 +204,8 @@ public class ClanMemberListPanelScript : PanelScript
 	}
 	private static int MemberSorter(ClanMember mem1, ClanMember mem2)
 	{
-		// Sorts by score, highest first. It never returns 0, even for equal scores or a member
-		// compared with itself.
-		return mem1.score >= mem2.score? -1 : 1;
+		// Sorts by score, highest first; equal scores compare as 0.
+		return mem2.score.CompareTo(mem1.score);
 	}
 	private void PopulateMemberList(bool nonClanMembers = false)
 	{
