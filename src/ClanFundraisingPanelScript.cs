@@ -45,6 +45,7 @@ public class ClanFundraisingPanelScript : PanelScript
 	public Text perTapDiamond;
 
 	private DateTime lastTime;
+	private DateTime nextChallengeTime;
 	private ClanForumPanelScript basePanel;
 	private bool hasCompletedLastTime = false;
 
@@ -168,6 +169,8 @@ public class ClanFundraisingPanelScript : PanelScript
 
 		if(isCompeleted)
 		{
+			// The next challenge starts at the UTC midnight after the completion was seen.
+			nextChallengeTime = (GHTime.currentTimeUTC.Date).AddDays(1);
 			InvokeRepeating("StartNextChallengeTimer", 0, 1);
 
 			mineButton.targetGraphic = congratsImage;
@@ -305,7 +308,7 @@ public class ClanFundraisingPanelScript : PanelScript
 	/// </summary>
 	private void StartNextChallengeTimer()
 	{
-		DateTime localTime = (GHTime.currentTimeUTC.Date).AddDays(1);
+		DateTime localTime = nextChallengeTime;
 
 		if(Singleton<GameModel>.instance.lastTimeContributed <= DateTime.MinValue)
 		{
@@ -417,9 +420,11 @@ public class ClanFundraisingPanelScript : PanelScript
 					}
 					else
 					{
-						// On a failed submission the diamond cost is refunded whether or not
-						// diamonds were used.
-						Singleton<IAPModel>.instance.RefundDiamondSpentServer(Singleton<ClanModel>.instance.player.fundraisingCost);
+						// On a failed submission the diamond cost is refunded if diamonds were used.
+						if(usedDiamonds)
+						{
+							Singleton<IAPModel>.instance.RefundDiamondSpentServer(Singleton<ClanModel>.instance.player.fundraisingCost);
+						}
 						Singleton<PanelModel>.instance.CreateAlertPanel("Failed to submit mine session. Please try again later.");
 					}
 				});

@@ -97,6 +97,7 @@ public class FundraisingGamePanelScript : MonoBehaviour
         {
             StartCoroutine(RemovePanel(0f, 0f));
             Singleton<PanelModel>.instance.CreateAlertPanel("INVESTMENT_GAME_SERVER_FAILED");
+            return;
         }
 
         currentContribution = Singleton<ClanModel>.instance.clan.fundraisingTotalContributions;
@@ -406,12 +407,12 @@ public class FundraisingGamePanelScript : MonoBehaviour
         }
         if (timeRemaining <= 6 && redBorderStarted == false)
         {
-            StartCoroutine(GrowOutAndFade());
+            StartCoroutine("GrowOutAndFade");
             redBorderStarted = true;
         }
         if (timeRemaining <= 1)
         {
-            StopCoroutine(GrowOutAndFade());
+            StopCoroutine("GrowOutAndFade");
             redBorder.GetComponent<IconPulsing>().enabled = false;
             LeanTween.scale(redBorder, Vector3.one * 100.0f, 2);
             headerText.gameObject.SetActive(true);
@@ -535,7 +536,7 @@ public class FundraisingGamePanelScript : MonoBehaviour
             stopwatchTimerObject.gameObject.SetActive(false);
             headerText.gameObject.SetActive(true);
             headerText.text = LocalizationModel.GetLocalizedString("FUNDRAISING_GAME_CONGRATS");
-			StartCoroutine(PulseGameObject(timerCounter.gameObject, 2f, 0.25f, 1f, 0.75f));
+			StartCoroutine(PulseGameObject(headerText.gameObject, 2f, 0.25f, 1f, 0.75f));
 			StartCoroutine("FlashScreen");
 			AudioController.instance.PlaySound(SoundEnum.InvestmentGameCheer, null, 1);
    		}
@@ -611,10 +612,10 @@ public class FundraisingGamePanelScript : MonoBehaviour
         Singleton<HUD>.instance.camera.gameObject.SetActive(true);
         Singleton<HUD>.instance.hudScreenBlocker.SetActive(false);
 
-        // Bars from the capped tap count, unless the goal was met, where the rest of the
+        // Bars from the capped tap count, unless this play met the goal, where the rest of the
         // requirement is reported instead.
         int goldBars = Singleton<ClanModel>.instance.GetBarsFromTaps(tapCount);
-        if(progress >= 100)
+        if(progress >= 100 && !wasCompleted)
         {
             goldBars = Singleton<ClanModel>.instance.clan.fundraisingRequiredAmount - Singleton<ClanModel>.instance.clan.fundraisingTotalContributions;
             Singleton<ClanModel>.instance.clan.fundraisingLevel++;
