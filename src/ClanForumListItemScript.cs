@@ -210,7 +210,10 @@ public class ClanForumListItemScript : MonoBehaviour
 			{
 				superRewardBorder.gameObject.SetActive(value: true);
 				superRewardIcon.gameObject.SetActive(value: true);
-				nameText.gameObject.AddComponent<RainbowText>();
+				if (nameText.GetComponent<RainbowText>() == null)
+				{
+					nameText.gameObject.AddComponent<RainbowText>();
+				}
 			}
 			RectOffset padding = layoutGroup.padding;
 			// Own posts indent from the left and other members' posts from the right (line 269),
@@ -299,7 +302,10 @@ public class ClanForumListItemScript : MonoBehaviour
 			{
 				superRewardBorder.gameObject.SetActive(value: true);
 				superRewardIcon.gameObject.SetActive(value: true);
-				nameText.gameObject.AddComponent<RainbowText>();
+				if (nameText.GetComponent<RainbowText>() == null)
+				{
+					nameText.gameObject.AddComponent<RainbowText>();
+				}
 			}
 		}
 	}

@@ -38,6 +38,7 @@ public class ClanJoinPanel : PanelScript
 	public void Initialize(Clan clan, ClanSearchPanel searchPanel, ClanForumPanelScript forumPanel = null)
 	{
 		this.searchPanel = searchPanel;
+		this.forumPanel = forumPanel;
 		this.clan = clan;
 		if(!clan.IsGlobalClan)
 		{
@@ -78,13 +79,19 @@ public class ClanJoinPanel : PanelScript
 
 		ServerAPI.ClanInfo(clan.ClanID, new RequestFinishedDelegate(response =>
 			{
+				// The panel may have closed before the reply came.
+				if(this == null)
+				{
+					return;
+				}
 				StopCoroutine("ShowLoadingSoon");
 				if(response.IsSuccess)
 				{
 					clanNameText.text = response.GetString("name");
 					descriptionText.text = response.GetString("description");
 					memberCountText.text = string.Empty + response.GetInt("members_count") + " " + LocalizationModel.GetLocalizedString("CLAN_MEMBERS_LABEL");
-					requiredNetWorthText.text = string.Empty + response.GetInt("min_networth_exponent");
+					clan.RequiredNetWorthExponents = response.GetInt("min_networth_exponent");
+					requiredNetWorthText.text = string.Empty + clan.RequiredNetWorthExponents;
 					scoreText.text = TeltaRel.ShowDoubleInShortString(response.GetDouble("score"));
 					privacyText.text = response.GetBool("private", false) ? LocalizationModel.GetLocalizedString("PRIVATE") : LocalizationModel.GetLocalizedString("PUBLIC");
 					// Re-run because the server may report a different required net worth than the

@@ -57,6 +57,7 @@ public class ClanOpenButton : MonoBehaviour
     {
         Singleton<ClanController>.instance.newMessagesReceivedDelegate -= NewMessageReceivedHandler;
         Singleton<GameController>.instance.GameLoadedDelegate -= GameLoadedHelper;
+        Singleton<CountryModel>.instance.PrestigeBonusChangedDelegate -= Prestiged;
 
         // Stopping by name only halts coroutines started with the same string name; the sale
         // coroutines are started by reference.

@@ -59,8 +59,12 @@ public class ClanSalePanelScript : PanelScript
 
     IEnumerator UpdateTimeRemaining()
     {
-        // The countdown is not clamped, so after the sale ends the parts turn negative.
+        // After the sale ends the countdown stays at zero.
         TimeSpan timeRemaining = ServerVarsModel.clanSaleEndTime - GHTime.currentTimeUTC;
+        if (timeRemaining < TimeSpan.Zero)
+        {
+            timeRemaining = TimeSpan.Zero;
+        }
 
         string timeLeftString = String.Empty;
 

@@ -136,6 +136,11 @@ public class ClanSearchPanel : PanelScript
 
     private void RefreshClans()
     {
+        if (GHTime.GetCurrentTimeUTC() - lastRefreshTimestamp < MIN_TIME_FOR_REFRESH)
+        {
+            return;
+        }
+        lastRefreshTimestamp = GHTime.GetCurrentTimeUTC();
         Singleton<ClanController>.instance.GetJoinableClans(delegate (List<Clan> newClanList)
         {
             ShowJoinableClans(newClanList);
