@@ -4,8 +4,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using GameServer;
+using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -15,10 +20,12 @@ namespace Tests
     public class ClanTechStoreTests : IClassFixture<ServerFixture>
     {
         readonly ServerFixture server;
+        /// <summary>The server the players play against: the fixture's, or a test's own.</summary>
+        string url;
 
-        public ClanTechStoreTests(ServerFixture server) { this.server = server; }
+        public ClanTechStoreTests(ServerFixture server) { this.server = server; url = server.Url; }
 
-        GameRun Play(string folder, params string[] commands) { return GameRun.PlayWithServer(server.Url, folder, commands); }
+        GameRun Play(string folder, params string[] commands) { return GameRun.PlayWithServer(url, folder, commands); }
 
         /// <summary>Every value shown for an object whose path ends with pathEnd, in the order shown.</summary>
         static string[] All(GameRun run, string pathEnd) {
@@ -62,11 +69,14 @@ namespace Tests
         [Fact]
         public void PrivateClanIsCreatedJoinedWithItsCodeAndLeft() {
             string leader = Prestiged(), member = Prestiged();
-            GameRun created = CreateClan(leader, "Tigers16", "click privateToggle");
+            GameRun created = CreateClan(leader, "Tigers16", "click privateToggle", "click rightButtonTitle");
             Assert.Equal("145", created.Text("DiamondUI/diamondCountText"));
             Assert.Equal("Clan Code: " + Code(created), created.Text("codes/clanCodeText"));
-            GameRun refreshed = Play(leader, "wait 5", "click clanButton", "wait 2", "click settingsButton", "wait 1", "click refreshJoinCodeButton", "wait 3", "screen", "quit");
+            GameRun refreshed = Play(leader, "wait 5", "click clanButton", "wait 2", "click settingsButton", "wait 1", "click refreshJoinCodeButton", "wait 3",
+                "click rightButtonTitle", "screen", "quit");
             string joinCode = refreshed.Text("codes/joinCodeText");
+            // The arrow moves on from the clan's required net worth (1e6) that the settings show.
+            Assert.EndsWith(" 1e9 (9)", refreshed.Text("requiredNetworthText"));
             Assert.NotEqual(created.Text("codes/joinCodeText"), joinCode);
 
             GameRun joined = Join(member, Code(created), "type inputField wrong", "click TextInputPanel(Clone)/yesButton", "wait 2", "screen",
@@ -100,6 +110,25 @@ namespace Tests
         }
 
         [Fact]
+        public void MemberListShowsMembersWithEqualScores() {
+            string leader = Prestiged();
+            string code = Code(CreateClan(leader, "Ants25"));
+            using (HttpClient http = new HttpClient()) {
+                // 16 new players, each with the score 0, join through the server.
+                for (int i = 0; i < 16; i++) {
+                    HttpRequestMessage join = new HttpRequestMessage(HttpMethod.Post, url + "/clan/join") {
+                        Content = new StringContent("{\"clan_id\":\"" + code + "\",\"join_code\":\"\"}", Encoding.UTF8, "application/json")
+                    };
+                    join.Headers.TryAddWithoutValidation("Authorization", "token " + Guid.NewGuid().ToString("N"));
+                    http.Send(join).EnsureSuccessStatusCode();
+                }
+            }
+            GameRun listed = Play(leader, "wait 5", "click clanButton", "wait 2", "click memberButton", "wait 2", "screen", "quit");
+            Assert.Equal(17, listed.LastScreen.Count(line => line.Contains("ClanMemberListItem(Clone)/nameText: ")));
+            Assert.Equal("17/25", listed.Text("ClanMemberListPanel(Clone)/memberCountText"));
+        }
+
+        [Fact]
         public void ForumShowsJoinsRumorsAndPosts() {
             string leader = Prestiged(), member = Prestiged();
             Join(member, Code(CreateClan(leader, "Owls18")));
@@ -128,6 +157,61 @@ namespace Tests
             Assert.Equal("10", All(mined, "ClanFundraisingPanel(Clone)/diamondCountText").Last());
             Assert.Equal(new[] { "145", "135" }, All(mined, "DiamondUI/diamondCountText").Distinct());
             Assert.Equal(new[] { "All Profits x1", "All Profits x1.02" }, All(mined, "currentGroupBonusText").Distinct());
+        }
+
+        /// <summary>
+        /// Plays the game in-process in folder (run: one command, its output); as in a new run of the app, the
+        /// store that an earlier in-process game left in IAPController's statics is gone.
+        /// </summary>
+        void InProcess(string folder, Action<Func<string, string>> play) {
+            string oldUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), oldFolder = Directory.GetCurrentDirectory();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+            Directory.SetCurrentDirectory(folder);
+            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" }) {
+                typeof(IAPController).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            try {
+                Host.GameHost host = new Host.GameHost();
+                host.Start();
+                play(line => { StringWriter screen = new StringWriter(); host.Run(line, screen); return screen.ToString(); });
+            } finally {
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldUrl);
+                Directory.SetCurrentDirectory(oldFolder);
+            }
+        }
+
+        [Fact]
+        public async Task FundraisingDoneTodayKeepsItsLevelTurnsOverAtMidnightAndAFailedFreePlayRefundsNothing() {
+            ServerJobsTests.MovableClock clock = new ServerJobsTests.MovableClock();
+            var app = await GameServerApp.StartAsync(clock: clock);
+            url = GameServerApp.BoundUrl(app);
+            try {
+                string leader = Prestiged();
+                CreateClan(leader, "Moles26");
+                InProcess(leader, run => {
+                    Func<string[], string> play = lines => string.Concat(lines.Select(run));
+                    Func<int> diamonds = () => int.Parse(Regex.Match(run("screen"), "DiamondUI/diamondCountText: (\\d+)").Groups[1].Value);
+                    Func<int, string[]> taps = n => Enumerable.Repeat("tap", n).ToArray();
+                    play(new[] { "wait 5", "click clanButton", "wait 2", "click fundraisingButton", "wait 2", "click mineButton", "wait 4" }
+                        .Concat(taps(100)).Concat(new[] { "wait 4", "tap", "wait 4" }).ToArray());
+                    // The game opened again on the goal met today, then closed, leaves the level the server gave.
+                    play(new[] { "click mineButton", "click ConfirmationPanel(Clone)/yesButton", "wait 4", "tap", "wait 4" });
+                    Assert.Equal(2, ClanModel.instance.clan.fundraisingLevel);
+                    // Both clocks pass UTC midnight (by an hour) with the panel open: the next challenge shows.
+                    TimeSpan jump = GHTime.currentTimeUTC.Date.AddDays(1).AddHours(1) - GHTime.currentTimeUTC;
+                    clock.Offset = GHTime.currentTimeUTC + jump - DateTime.UtcNow;
+                    Engine.RunFrame((float)jump.TotalSeconds);
+                    Assert.Contains("progressText: 0 / 1.80K", play(new[] { "wait 2", "screen" }));
+                    // A free play whose result cannot be sent (the server has gone) gives no diamonds.
+                    int before = diamonds();
+                    play(new[] { "click mineButton", "wait 4" }.Concat(taps(10)).ToArray());
+                    app.StopAsync().Wait();
+                    Assert.Contains("Failed to submit mine session.", play(new[] { "wait 32", "tap", "wait 4", "screen" }));
+                    Assert.Equal(before, diamonds());
+                });
+            } finally {
+                await app.DisposeAsync();
+            }
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace Tests
         }
 
         /// <summary>The server's clock, which the test moves on.</summary>
-        sealed class MovableClock : TimeProvider
+        internal sealed class MovableClock : TimeProvider
         {
             public TimeSpan Offset;
             public override DateTimeOffset GetUtcNow() { return base.GetUtcNow() + Offset; }
