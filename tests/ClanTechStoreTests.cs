@@ -262,17 +262,7 @@ namespace Tests
             Assert.Single(All(declined, "DiamondUI/diamondCountText").Distinct());
 
             // Only an in-process host can have its next purchase paid; it saves to the working folder.
-            string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), folder = Directory.GetCurrentDirectory();
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-            Directory.SetCurrentDirectory(GameRun.NewFolder());
-            // A new run of the app: the store that an earlier in-process game left in IAPController's statics is gone.
-            foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" }) {
-                typeof(IAPController).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-            try {
-                Host.GameHost host = new Host.GameHost();
-                host.Start();
-                Func<string, string> run = line => { StringWriter screen = new StringWriter(); host.Run(line, screen); return screen.ToString(); };
+            InProcess(GameRun.NewFolder(), run => {
                 Func<int> diamonds = () => int.Parse(Regex.Match(run("screen"), "DiamondUI/diamondCountText: (\\d+)").Groups[1].Value);
                 foreach (string line in new[] { "wait 5", "click marketplaceButton", "wait 1", "click boosterButton", "click ConfirmationPanel(Clone)/yesButton" }) run(line);
                 int before = diamonds();
@@ -280,10 +270,7 @@ namespace Tests
                 run("click justEnoughButton");
                 run("wait 5");
                 Assert.Equal(before + 100, diamonds());
-            } finally {
-                Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-                Directory.SetCurrentDirectory(folder);
-            }
+            });
         }
 
         [Fact]
