@@ -20,7 +20,7 @@ public class ServerRequest
 	}
 	public ServerRequest (string endointPath, HTTPMethods httpMethod) : this(endointPath)
 	{
-		requestMethod = HTTPMethods.Get;
+		requestMethod = httpMethod;
 	}
 	
 	public void AddData(string key, object value)
@@ -54,7 +54,7 @@ public class ServerRequest
 		}
 		
 		bool shouldCache = cacheTime > 0;
-		url = String.Format("{0}{1}", url, GetUrlParams());
+		url = String.Format("{0}{1}{2}", "https://api.example", endpointPath, GetUrlParams());
 		LogRequest();
 		
 		HTTPRequest r = new HTTPRequest(new Uri(url), requestMethod, (origRequest, response) =>
@@ -73,7 +73,7 @@ public class ServerRequest
 		        requestCallback(serverResonse);
 		    }
 
-			if(shouldCache)
+			if(shouldCache && serverResonse.IsSuccess)
 			{
 				ServerCache.Save(cacheKey, cacheTime, serverResonse);
 			}

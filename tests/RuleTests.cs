@@ -105,6 +105,7 @@ namespace Tests
         [Fact]
         public void RequestWithoutATokenRaisesNeedToLoginWithItsErrorCode() {
             StartGame();
+            string token = AccountModel.instance.authToken;
             AccountModel.instance.authToken = string.Empty;
             bool needToLogin = false;
             OnNeedToLoginDelegate handler = () => needToLogin = true;
@@ -115,6 +116,16 @@ namespace Tests
             ServerRequest.OnNeedToLogin -= handler;
             Assert.True(needToLogin);
             Assert.Equal("401", answer.ErrorCode);
+
+            // A refused reply is not cached: the next ask, with the token, is answered.
+            ServerResponse board = null;
+            ServerAPI.GlobalLeaderboard(response => board = response, true);
+            Until(() => board != null);
+            Assert.Equal("401", board.ErrorCode);
+            AccountModel.instance.authToken = token;
+            ServerAPI.GlobalLeaderboard(response => board = response, false);
+            Until(() => board.IsSuccess);
+            Assert.True(board.IsSuccess);
         }
         /// <summary>Frames until the server has answered (done true), at most three seconds.</summary>
         static void Until(Func<bool> done) {
