@@ -454,11 +454,11 @@ public class TeltaRel : MonoBehaviour
 				}
 				else 
 				{
-					// A field that is a single quote character satisfies both the start and end
-					// checks. Substring(1, -1) then throws.
+					// A piece that is a single quote character opens a quoted field whose text
+					// begins with a comma.
 					if (splits [i].Substring (0, 1).Equals ("\"")) 
 					{
-						if (splits [i].Substring (splits [i].Length - 1, 1) == "\"") 
+						if (splits [i].Length > 1 && splits [i].Substring (splits [i].Length - 1, 1) == "\"") 
 						{
 							currentString=splits[i].Substring(1,splits[i].Length-2);
 						}
@@ -476,10 +476,10 @@ public class TeltaRel : MonoBehaviour
 			}
 			else
 			{
-				// Inside quotes, an empty piece is skipped, so ",," within a quoted field loses a
-				// comma from the rebuilt text.
+				// Inside quotes, an empty piece stands for a comma of the text, as in ",,".
 				if(splits[i].Equals(string.Empty))
 				{
+					currentString += ",";
 				}
 				else 
 				{
@@ -531,7 +531,7 @@ public class TeltaRel : MonoBehaviour
 	{
 		// A value that already has type T is returned as it is. Otherwise enums are parsed by name
 		// or number from ToString(), and all other types go through Convert.ChangeType. A null obj
-		// that is not a T throws NullReferenceException inside the catch block, at obj.ToString().
+		// that cannot be a T fails and returns false.
 		if (obj is T) 
 		{
 			converted = (T)obj;
@@ -555,7 +555,7 @@ public class TeltaRel : MonoBehaviour
 		} 
 		catch (Exception e) 
 		{
-			LogErrorInTestMode("ChangeType failed: " + e.ToString() + ": convert " +  obj.ToString() + " to " + typeof(T).ToString());
+			LogErrorInTestMode("ChangeType failed: " + e.ToString() + ": convert " +  obj + " to " + typeof(T).ToString());
 			return false;
 		}
 	}
@@ -572,7 +572,7 @@ public class TeltaRel : MonoBehaviour
 			if(TryConvert(keyToValue.Key, out convertedKey) && TryConvert(keyToValue.Value, out convertedValue)) {
 				convertedDict.Add(convertedKey, convertedValue);
 			} else {
-				Debug.LogError("ConvertJSONDict failed at entry: [" + keyToValue.Key + ": " + keyToValue.Value.ToString() + "]");
+				Debug.LogError("ConvertJSONDict failed at entry: [" + keyToValue.Key + ": " + keyToValue.Value + "]");
 			}
 		}
 		return convertedDict;
@@ -817,11 +817,11 @@ public class TeltaRel : MonoBehaviour
 		TimeSpan ts = TimeSpan.FromSeconds(iTime);
 		
 		string output;
-		// ts.Hours leaves out whole days, so 90000 seconds (25 hours) shows as "1h".
-		if (ts.Hours < 1)  {
+		// Whole hours include the days, so 90000 seconds (25 hours) shows as "25h".
+		if (ts.TotalHours < 1)  {
 			output = string.Format("{0}m", ts.Minutes);
 		} else {
-			output = string.Format("{0}h", (ts.Hours));
+			output = string.Format("{0}h", ((int)ts.TotalHours));
 			if(ts.Minutes > 0)
 				output += string.Format("{0}m", ts.Minutes);
 		}

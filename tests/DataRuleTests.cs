@@ -1,4 +1,5 @@
-// The rules the game data rests on: info doc cells of each type, and strings with no entry.
+// The rules the game data rests on: info doc cells of each type, strings with no entry, JSON lists and hour texts.
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -27,6 +28,12 @@ namespace Tests
         public void StringWithNoEntryShowsItsKey() {
             Assert.Equal("NO_SUCH_KEY_ANYWHERE", LocalizationModel.GetLocalizedString("NO_SUCH_KEY_ANYWHERE"));
             Assert.Equal("Perks", LocalizationModel.GetLocalizedString("PERKS"));
+        }
+
+        [Fact]
+        public void JsonNullsBecomeDefaultsAndHoursKeepTheirDays() {
+            Assert.Equal(new[] { 1, 0 }, TeltaRel.ParseJsonToList<int>("[1,null]"));
+            Assert.Equal(new[] { "59m", "24h", "25h1m" }, new[] { 3540f, 86400f, 90060f }.Select(TeltaRel.ShowTimeIn_HHh_MMm));
         }
     }
 }
