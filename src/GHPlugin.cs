@@ -58,9 +58,9 @@ public class GHPlugin
     public static string GetAndroidAdvertisingID()
     {
         if (Application.platform != RuntimePlatform.Android) return null;
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         return _plugin.CallStatic<string>("GetAndroidAdvertisingID", context);
     }
 
@@ -71,9 +71,9 @@ public class GHPlugin
     public static float GetAndroidBatteryPercentage()
     {
         if (Application.platform != RuntimePlatform.Android) return 1.0f;
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        var context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using var context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         return _plugin.CallStatic<float>("GetBatteryPercentage", context);
     }
 
@@ -84,8 +84,8 @@ public class GHPlugin
     public static void TriggerImmersiveMode()
     {
         if (Application.platform != RuntimePlatform.Android) return;
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var unityActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using var unityActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
         _plugin.CallStatic("TriggerImmersiveMode", unityActivity);
     }
 
@@ -95,9 +95,9 @@ public class GHPlugin
 	*/
     public static void ScheduleLocalAndroidNotification(int iWaitSeconds, string iTitle, string iMessage, int iNotificationId)
     {
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         _plugin.CallStatic("ShowLocalNotification", context, iTitle, iMessage, iWaitSeconds, iNotificationId);
     }
 
@@ -107,9 +107,9 @@ public class GHPlugin
 	*/
     public static void CancelLocalAndroidNotification(int iNotificationId)
     {
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         _plugin.CallStatic("CancelLocalNotification", context, iNotificationId);
     }
 
@@ -120,9 +120,9 @@ public class GHPlugin
 	*/
     public static void CancelAllLocalAndroidNotification()
     {
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         _plugin.CallStatic("CancelAllLocalNotifications", context);
     }
 
@@ -130,21 +130,22 @@ public class GHPlugin
     public static string GetAndroidBundleIdentifier()
     {
         if (Application.platform != RuntimePlatform.Android) return string.Empty;
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
         return context.Call<string>("getPackageName");
     }
 
     public static string GetLogcat(int lines)
     {
+        if (Application.platform != RuntimePlatform.Android) return string.Empty;
         return _plugin.CallStatic<string>("GetLogcatLog", lines);
     }
 
     public static void OpenZendeskHelpCenter()
     {
-        var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var unityActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using var unityActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
         _plugin.CallStatic("showZendeskHelpCenterNoContact", unityActivity);
     }
 }
