@@ -185,11 +185,14 @@ public class MarketplacePanelScript : PanelScript
 	}
 
 	/// <summary>
-	/// Closes any open buy confirmation, hides every section behind the spinner and asks the server
-	/// for new info; the reply comes back through ServerSyncSuccessful or ServerSyncFailed.
+	/// Closes any open buy confirmation, stops both timers until new info is shown, hides every
+	/// section behind the spinner and asks the server for new info once; the reply comes back
+	/// through ServerSyncSuccessful or ServerSyncFailed.
 	/// </summary>
 	void ResetPanel()
 	{
+		CancelInvoke("UpdateDailyDealTimer");
+		CancelInvoke("UpdateNewReleaseTimer");
 		if (buyconfpanel != null)
 		{
 			buyconfpanel.DestroyPanel();
@@ -336,6 +339,7 @@ public class MarketplacePanelScript : PanelScript
 
   void HandleInfoButton1() {
     TechInfo ti = Singleton<TechModel>.instance.GetTechInfo(Singleton<TechModel>.instance.currentMarketPlaceInfo.cardID1);
+    if (ti == null) return;
     // Shows a cloned card upgraded without applying its bonus, so the owned card data is not
     // changed.
     TechInfo infoToShow = ti.Clone();
@@ -345,6 +349,7 @@ public class MarketplacePanelScript : PanelScript
 
   void HandleInfoButton2() {
     TechInfo ti = Singleton<TechModel>.instance.GetTechInfo(Singleton<TechModel>.instance.currentMarketPlaceInfo.cardID2);
+    if (ti == null) return;
     TechInfo infoToShow = ti.Clone();
     infoToShow.UpgradeWithoutApplyingBonus();
     ShowCardInfo(infoToShow);
@@ -352,6 +357,7 @@ public class MarketplacePanelScript : PanelScript
 
   void HandleInfoButton3() {
     TechInfo ti = Singleton<TechModel>.instance.GetTechInfo(Singleton<TechModel>.instance.currentMarketPlaceInfo.cardID3);
+    if (ti == null) return;
     TechInfo infoToShow = ti.Clone();
     infoToShow.UpgradeWithoutApplyingBonus();
     ShowCardInfo(infoToShow);
@@ -485,8 +491,9 @@ public class MarketplacePanelScript : PanelScript
 		card1.costText.text = marketPlaceInfo.cardCost1.ToString();
 		// Icons are indexed by card ID, so each ID must be a valid index into techCardIcons.
 		card1.cardImage.sprite = Singleton<TechModel>.instance.techCardIcons[marketPlaceInfo.cardID1];
-		// The "new" badge stays only for a card the player has not levelled yet; an unknown card
-		// also hides it.
+		// The "new" badge shows only for a card the player has not levelled yet; an unknown card
+		// hides it.
+		card1.newIcon.SetActive(true);
 		if (card1Info == null || card1Info.level > 0)
 		{
 			card1.newIcon.SetActive(false);
@@ -495,6 +502,7 @@ public class MarketplacePanelScript : PanelScript
 		TechInfo card2Info = Singleton<TechModel>.instance.GetTechInfo(marketPlaceInfo.cardID2);
 		card2.costText.text = marketPlaceInfo.cardCost2.ToString();
 		card2.cardImage.sprite = Singleton<TechModel>.instance.techCardIcons[marketPlaceInfo.cardID2];
+		card2.newIcon.SetActive(true);
 		if (card2Info == null || card2Info.level > 0)
 		{
 			card2.newIcon.SetActive(false);
@@ -503,6 +511,7 @@ public class MarketplacePanelScript : PanelScript
 		TechInfo card3Info = Singleton<TechModel>.instance.GetTechInfo(marketPlaceInfo.cardID3);
 		card3.costText.text = marketPlaceInfo.cardCost3.ToString();
 		card3.cardImage.sprite = Singleton<TechModel>.instance.techCardIcons[marketPlaceInfo.cardID3];
+		card3.newIcon.SetActive(true);
 		if (card3Info == null || card3Info.level > 0)
 		{
 			card3.newIcon.SetActive(false);
@@ -523,6 +532,12 @@ public class MarketplacePanelScript : PanelScript
 			if (marketPlaceInfo.newCardID > 0)
 			{
         newCardLockIcon.SetActive(false);
+        // Shown again after a locked state hid them.
+        newCard.cardImage.gameObject.SetActive(true);
+        newCard.buyButton.gameObject.SetActive(true);
+        newCardDiamondIcon.SetActive(true);
+        newCard.costText.gameObject.SetActive(true);
+        newCard.newIcon.SetActive(true);
 				TechInfo newCardInfo = Singleton<TechModel>.instance.GetTechInfo(marketPlaceInfo.newCardID);
 				newCard.costText.text = marketPlaceInfo.newCardCost.ToString();
 				newCard.cardImage.sprite = Singleton<TechModel>.instance.techCardIcons[marketPlaceInfo.newCardID];
@@ -536,6 +551,7 @@ public class MarketplacePanelScript : PanelScript
 			{
         
         // Locked state: card, price and buy button are hidden until the promo card is released.
+        newCardLockIcon.SetActive(true);
         newCard.cardImage.gameObject.SetActive(false);
         newCard.buyButton.gameObject.SetActive(false);
         newCardDiamondIcon.SetActive(false);

@@ -1,6 +1,7 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
-// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, and the deferred save.
+// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, the deferred save, and the marketplace's
+// refreshes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -259,6 +260,30 @@ namespace Tests
             SaveModel.instance.Save();
             host.Wait(6);
             Assert.Contains("Saved Later", GameRun.SaveString(Environment.CurrentDirectory, "global.adat"));
+        }
+
+        [Fact]
+        public void MarketplaceShowsAReleasedNewCardAndAsksOnceWhenItsDealsExpireOffline() {
+            GameHost host = StartGame();
+            host.Run("click marketplaceButton", TextWriter.Null);
+            host.Wait(1);
+            MarketplacePanelScript panel = UnityEngine.Object.FindObjectOfType<MarketplacePanelScript>();
+            // A reply with the week's card still locked and its release just past: the panel asks again and shows it.
+            TechModel.instance.currentMarketPlaceInfo.newCardID = 0;
+            TechModel.instance.currentMarketPlaceInfo.newCardNextPromoDate = DateTime.UtcNow.AddSeconds(-1);
+            panel.ServerSyncSuccessful();
+            Assert.False(panel.newCard.buyButton.gameObject.activeSelf);
+            host.Wait(1);
+            Assert.True(panel.newCard.buyButton.gameObject.activeSelf);
+
+            // The day's deals expire while the server refuses: the panel asks once and keeps saying so.
+            AccountModel.instance.authToken = string.Empty;
+            TechModel.instance.currentMarketPlaceInfo.expiryDate = DateTime.UtcNow.AddDays(-1);
+            host.Wait(0.5f);
+            for (int i = 0; i < 30; i++) {
+                GameHost.Frame();
+                Assert.True(panel.noInternetText.gameObject.activeSelf);
+            }
         }
     }
 }
