@@ -128,6 +128,8 @@ public class InvestmentGamePanelScript : PanelScript {
 
 					panelContainer.SetActive(true);
 					Singleton<SaveModel>.instance.Save(true);
+				} else {
+					Singleton<PanelModel>.instance.CreateAlertPanel("INVESTMENT_GAME_SERVER_FAILED");
 				}
 			} else {
 				Singleton<PanelModel>.instance.CreateAlertPanel("INVESTMENT_GAME_SERVER_FAILED");
@@ -267,9 +269,16 @@ public class InvestmentGamePanelScript : PanelScript {
 		StartCoroutine("AnimateSlices");
 
 		yield return new WaitForSeconds(answerTimeOutTime);
+		// A slower reply is waited for, so a game the server played is not lost.
+		while (serverResponse == null) {
+			yield return null;
+		}
 
+		// Not played: the stake comes back and the panel closes.
 		if (serverResponse == null || !serverResponse.IsSuccess) {
 			Singleton<PanelModel>.instance.CreateAlertPanel("INVESTMENT_GAME_SERVER_FAILED");
+			Singleton<PlayerModel>.instance.AddMoney(investmentGameCost);
+			DestroyPanel();
 			StopCoroutine("CheckAnswer");
 			yield return null;
 		}

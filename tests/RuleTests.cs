@@ -1,7 +1,7 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
-// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, the deferred save, and the marketplace's
-// refreshes.
+// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, the deferred save, the marketplace's
+// refreshes, and a refused investment.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -284,6 +284,21 @@ namespace Tests
                 GameHost.Frame();
                 Assert.True(panel.noInternetText.gameObject.activeSelf);
             }
+        }
+
+        [Fact]
+        public void InvestmentTheServerRefusesGivesTheStakeBackAndCloses() {
+            GameHost host = StartGame();
+            PlayerModel.instance.AddMoney(1e5);
+            host.Run("click investmentGameButton", TextWriter.Null);
+            host.Wait(2);
+            host.Run("click investmentButton0", TextWriter.Null);
+            double before = PlayerModel.instance.money;
+            AccountModel.instance.authToken = string.Empty;
+            host.Run("click investButton", TextWriter.Null);
+            host.Wait(5);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<InvestmentGamePanelScript>());
+            Assert.True(PlayerModel.instance.money >= before);
         }
     }
 }
