@@ -13,6 +13,9 @@ public class GHAccountVerifyPanelScript : PanelScript
     public Image loadingIcon;
     public Text failText;
 
+    // Set once the player leaves for a new e-mail; a check answered after that is ignored.
+    bool newEmailChosen;
+
     protected override void Awake()
     {
         base.Awake();
@@ -20,6 +23,7 @@ public class GHAccountVerifyPanelScript : PanelScript
         retryButton.onClick.AddListener(() => Validate());
         newEmailButton.onClick.AddListener(() =>
         {
+            newEmailChosen = true;
             // Status and email are reset before ShowAccountPanel is called, so it runs with no
             // address on record.
             AccountModel.instance.SetAccountStatus(AccountStatus.None);
@@ -58,6 +62,7 @@ public class GHAccountVerifyPanelScript : PanelScript
 
         AccountModel.instance.CheckValidationStatus(() =>
         {
+            if (newEmailChosen) return;
             EnableRetry(true);
 
             DestroyPanel();
@@ -65,6 +70,7 @@ public class GHAccountVerifyPanelScript : PanelScript
         },
         () =>
         {
+            if (newEmailChosen) return;
             EnableRetry(true);
         });
     }

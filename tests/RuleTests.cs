@@ -1,11 +1,13 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
 // requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, the deferred save, the marketplace's
-// refreshes, and a refused investment.
+// refreshes, a refused investment, and a new e-mail chosen while the verification check is on its way.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net.Http;
+using GameServer;
 using System.Reflection;
 using Host;
 using UnityEngine;
@@ -299,6 +301,23 @@ namespace Tests
             host.Wait(5);
             Assert.Null(UnityEngine.Object.FindObjectOfType<InvestmentGamePanelScript>());
             Assert.True(PlayerModel.instance.money >= before);
+        }
+
+        [Fact]
+        public void NewEmailWhileTheCheckIsOnItsWayLeavesOnlyTheCreatePanel() {
+            StartGame();
+            string email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            ServerResponse made = null;
+            ServerAPI.AccountCreateEmail(email, "secret1", response => made = response);
+            Until(() => made != null);
+            using (HttpClient http = new HttpClient()) http.GetAsync(GameServerApp.PendingVerificationLink(server.App, email)).Result.EnsureSuccessStatusCode();
+            AccountModel.instance.SetAccountStatus(AccountStatus.Unverified);
+            AccountModel.instance.ShowAccountPanel();
+            UnityEngine.Object.FindObjectOfType<GHAccountVerifyPanelScript>().newEmailButton.onClick.Invoke();
+            Until(() => AccountModel.instance.accountStatus == AccountStatus.Verified);
+            GameHost.Frame();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GHAccountCreatePanelScript>());
+            Assert.Null(GameObject.Find("AlertPanel(Clone)"));
         }
     }
 }
