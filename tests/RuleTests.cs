@@ -1,10 +1,13 @@
 // The rules the jobs rest on, played in-process through the host: the tap cap, a critical tap, spending and the Max
 // multiplier, the weekly war's end, the forum's cache, the server response cache, a refused token, and the clan
-// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, and the deferred save.
+// requests' outcomes, the skills' bonuses, the prestige's requirement, the war day, the deferred save, the marketplace's
+// refreshes, a refused investment, and a new e-mail chosen while the verification check is on its way.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net.Http;
+using GameServer;
 using System.Reflection;
 using Host;
 using UnityEngine;
@@ -105,6 +108,7 @@ namespace Tests
         [Fact]
         public void RequestWithoutATokenRaisesNeedToLoginWithItsErrorCode() {
             StartGame();
+            string token = AccountModel.instance.authToken;
             AccountModel.instance.authToken = string.Empty;
             bool needToLogin = false;
             OnNeedToLoginDelegate handler = () => needToLogin = true;
@@ -115,6 +119,16 @@ namespace Tests
             ServerRequest.OnNeedToLogin -= handler;
             Assert.True(needToLogin);
             Assert.Equal("401", answer.ErrorCode);
+
+            // A refused reply is not cached: the next ask, with the token, is answered.
+            ServerResponse board = null;
+            ServerAPI.GlobalLeaderboard(response => board = response, true);
+            Until(() => board != null);
+            Assert.Equal("401", board.ErrorCode);
+            AccountModel.instance.authToken = token;
+            ServerAPI.GlobalLeaderboard(response => board = response, false);
+            Until(() => board.IsSuccess);
+            Assert.True(board.IsSuccess);
         }
         /// <summary>Frames until the server has answered (done true), at most three seconds.</summary>
         static void Until(Func<bool> done) {
@@ -248,6 +262,62 @@ namespace Tests
             SaveModel.instance.Save();
             host.Wait(6);
             Assert.Contains("Saved Later", GameRun.SaveString(Environment.CurrentDirectory, "global.adat"));
+        }
+
+        [Fact]
+        public void MarketplaceShowsAReleasedNewCardAndAsksOnceWhenItsDealsExpireOffline() {
+            GameHost host = StartGame();
+            host.Run("click marketplaceButton", TextWriter.Null);
+            host.Wait(1);
+            MarketplacePanelScript panel = UnityEngine.Object.FindObjectOfType<MarketplacePanelScript>();
+            // A reply with the week's card still locked and its release just past: the panel asks again and shows it.
+            TechModel.instance.currentMarketPlaceInfo.newCardID = 0;
+            TechModel.instance.currentMarketPlaceInfo.newCardNextPromoDate = DateTime.UtcNow.AddSeconds(-1);
+            panel.ServerSyncSuccessful();
+            Assert.False(panel.newCard.buyButton.gameObject.activeSelf);
+            host.Wait(1);
+            Assert.True(panel.newCard.buyButton.gameObject.activeSelf);
+
+            // The day's deals expire while the server refuses: the panel asks once and keeps saying so.
+            AccountModel.instance.authToken = string.Empty;
+            TechModel.instance.currentMarketPlaceInfo.expiryDate = DateTime.UtcNow.AddDays(-1);
+            host.Wait(0.5f);
+            for (int i = 0; i < 30; i++) {
+                GameHost.Frame();
+                Assert.True(panel.noInternetText.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void InvestmentTheServerRefusesGivesTheStakeBackAndCloses() {
+            GameHost host = StartGame();
+            PlayerModel.instance.AddMoney(1e5);
+            host.Run("click investmentGameButton", TextWriter.Null);
+            host.Wait(2);
+            host.Run("click investmentButton0", TextWriter.Null);
+            double before = PlayerModel.instance.money;
+            AccountModel.instance.authToken = string.Empty;
+            host.Run("click investButton", TextWriter.Null);
+            host.Wait(5);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<InvestmentGamePanelScript>());
+            Assert.True(PlayerModel.instance.money >= before);
+        }
+
+        [Fact]
+        public void NewEmailWhileTheCheckIsOnItsWayLeavesOnlyTheCreatePanel() {
+            StartGame();
+            string email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
+            ServerResponse made = null;
+            ServerAPI.AccountCreateEmail(email, "secret1", response => made = response);
+            Until(() => made != null);
+            using (HttpClient http = new HttpClient()) http.GetAsync(GameServerApp.PendingVerificationLink(server.App, email)).Result.EnsureSuccessStatusCode();
+            AccountModel.instance.SetAccountStatus(AccountStatus.Unverified);
+            AccountModel.instance.ShowAccountPanel();
+            UnityEngine.Object.FindObjectOfType<GHAccountVerifyPanelScript>().newEmailButton.onClick.Invoke();
+            Until(() => AccountModel.instance.accountStatus == AccountStatus.Verified);
+            GameHost.Frame();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<GHAccountCreatePanelScript>());
+            Assert.Null(GameObject.Find("AlertPanel(Clone)"));
         }
     }
 }
