@@ -275,7 +275,7 @@ public class InvestmentGamePanelScript : PanelScript {
 		}
 
 		// Not played: the stake comes back and the panel closes.
-		if (serverResponse == null || !serverResponse.IsSuccess) {
+		if (!serverResponse.IsSuccess) {
 			Singleton<PanelModel>.instance.CreateAlertPanel("INVESTMENT_GAME_SERVER_FAILED");
 			Singleton<PlayerModel>.instance.AddMoney(investmentGameCost);
 			DestroyPanel();

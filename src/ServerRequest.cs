@@ -13,7 +13,7 @@ public class ServerRequest
 	
 	public ServerRequest (string endpointPath)
 	{
-		url = String.Format("{0}{1}", "https://api.example", endpointPath);
+		url = String.Format("{0}{1}", baseUrl, endpointPath);
 		this.endpointPath = endpointPath;
 		data = new Dictionary<string, object>();
 		requestMethod = HTTPMethods.Post;
@@ -54,7 +54,7 @@ public class ServerRequest
 		}
 		
 		bool shouldCache = cacheTime > 0;
-		url = String.Format("{0}{1}{2}", "https://api.example", endpointPath, GetUrlParams());
+		url = String.Format("{0}{1}{2}", baseUrl, endpointPath, GetUrlParams());
 		LogRequest();
 		
 		HTTPRequest r = new HTTPRequest(new Uri(url), requestMethod, (origRequest, response) =>
@@ -179,6 +179,7 @@ public class ServerRequest
 		}
 	}
 	
+	const string baseUrl = "https://api.example";
 	string url;
 	string endpointPath;
 	

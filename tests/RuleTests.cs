@@ -25,12 +25,13 @@ namespace Tests
 
         public RuleTests(ServerFixture server) { this.server = server; }
 
-        GameHost StartGame() {
+        /// <summary>A new game; deviceCulture stands for the device's locale while it loads (the host's own is the invariant one).</summary>
+        GameHost StartGame(CultureInfo deviceCulture = null) {
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
             Environment.CurrentDirectory = GameRun.NewFolder();
             GameHost host = new GameHost();
-            host.Start();
-            host.Wait(2);
+            if (deviceCulture != null) CultureInfo.CurrentCulture = deviceCulture;
+            try { host.Start(); host.Wait(2); } finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
             return host;
         }
 
@@ -188,17 +189,14 @@ namespace Tests
             members.Sort();
             Assert.Equal(new[] { 3e12, 4e9, 1.5, 1.2 }, members.ConvertAll(m => m.netWorth));
         }
+
         [Fact]
         public void SkillBonusesComeOffAsTheyWentOnAndAManualDoubleProfitOutlastsARestart() {
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-            Environment.CurrentDirectory = GameRun.NewFolder();
-            GameHost host = new GameHost();
-            // A device whose locale writes decimals with a comma (the host's own culture is the invariant one).
+            // A device whose locale writes decimals with a comma.
             CultureInfo commaDecimals = (CultureInfo)CultureInfo.InvariantCulture.Clone();
             commaDecimals.NumberFormat.NumberDecimalSeparator = ",";
             commaDecimals.NumberFormat.NumberGroupSeparator = ".";
-            CultureInfo.CurrentCulture = commaDecimals;
-            try { host.Start(); host.Wait(2); } finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+            GameHost host = StartGame(commaDecimals);
             SkillModel skills = SkillModel.instance;
             BonusModel bonus = BonusModel.instance;
             // The table's dot decimals whatever the locale.
